@@ -1,0 +1,13 @@
+namespace PelroZa {
+    /// <summary>
+    /// Sections of the highscore screen.
+    /// </summary>
+    enum Highscorestate
+    {
+        Menu,
+        SurvivalOffline,
+        SurvivalOnline,
+        Story,
+        DisplayBuyScreen
+    }
+}

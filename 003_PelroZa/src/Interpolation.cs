@@ -1,0 +1,11 @@
+namespace PelroZa
+{
+    /// <summary>
+    /// Curve types for blending between values.
+    /// </summary>
+    public enum Interpolation
+    {
+        Linear,
+        Cubic
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using Microsoft.Xna.Framework;
+
+namespace PelroZa
+{
+    public static class RectangleExtensions
+    {
+        /// <summary>
+        /// Gets the intersection depth.
+        /// </summary>
+        /// <param name="rectA">The A rectangle.</param>
+        /// <param name="rectB">The B rectangle.</param>
+        /// <returns>The intersection depth of the seperate rectangles.</returns>
+        public static Vector2 GetIntersectionDepth(this Rectangle rectA, Rectangle rectB)
+        {
+            // Calculate half sizes.
+            float halfWidthA = rectA.Width / 2.0f;
+            float halfHeightA = rectA.Height / 2.0f;
+            float halfWidthB = rectB.Width / 2.0f;
+            float halfHeightB = rectB.Height / 2.0f;
+
+            // Calculate centers.
+            Vector2 centerA = new Vector2(rectA.Left + halfWidthA, rectA.Top + halfHeightA);
+            Vector2 centerB = new Vector2(rectB.Left + halfWidthB, rectB.Top + halfHeightB);
+
+            // Calculate current and minimum-non-intersecting distances between centers.
+            float distanceX = centerA.X - centerB.X;
+            float distanceY = centerA.Y - centerB.Y;
+            float minDistanceX = halfWidthA + halfWidthB;
+            float minDistanceY = halfHeightA + halfHeightB;
+
+            // If we are not intersecting at all, return (0, 0).
+            if (Math.Abs(distanceX) >= minDistanceX || Math.Abs(distanceY) >= minDistanceY)
+                return Vector2.Zero;
+
+            // Calculate and return intersection depths.
+            float depthX = distanceX > 0 ? minDistanceX - distanceX : -minDistanceX - distanceX;
+            float depthY = distanceY > 0 ? minDistanceY - distanceY : -minDistanceY - distanceY;
+            return new Vector2(depthX, depthY);
+        }
+
+        /// <summary>
+        /// Gets the bottom center of the rectangle.
+        /// </summary>
+        /// <param name="rect">The rectangle.</param>
+        /// <returns>Bottom center of the rectangle.</returns>
+        public static Vector2 GetBottomCenter(this Rectangle rect)
+        {
+            // Integer width is divided as a float, so odd widths give a half-pixel centre.
+            return new Vector2(rect.X + rect.Width / 2.0f, rect.Bottom);
+        }
+    }
+}
