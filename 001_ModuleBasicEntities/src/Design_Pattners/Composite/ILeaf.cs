@@ -1,0 +1,9 @@
+namespace Design_Pattners.Composite
+{
+    /// <summary>
+    /// A component that owns no children.
+    /// </summary>
+    interface ILeaf : IComponent
+    {
+    }
+}
