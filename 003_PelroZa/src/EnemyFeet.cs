@@ -90,7 +90,7 @@ namespace PelroZa
                 // the player.
                 Level.Player.hitAngle = (float)Math.Atan2(BoundingRectangle.Center.Y - Level.Player.BoundingRectangle.Center.Y, BoundingRectangle.Center.X - Level.Player.BoundingRectangle.Center.X) * 180 / MathHelper.Pi;
                 if (Level.Player.hitAngle > 40 && Level.Player.hitAngle < 140)
-                { RegisterHit(BulletType.Stomp); }
+                { RegisterHit(BulletType.Stomp, 1); }
                 else
                     Level.OnPlayerKilled();
             }

@@ -137,7 +137,7 @@ namespace PelroZa
             GraphicsDevice.Clear(mClearColor);
             // Immediate sorting means sprites appear in call order, so later Draw calls cover
             // earlier ones.
-            mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState, World);
+            mSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null, World);
             
             mCurrentState.Draw();
 

@@ -248,10 +248,10 @@ namespace PelroZa
         /// </summary>
         public void Update(GameTime gameTime)
         {
-            // Input is read only while the highscore state is showing and not loading, so old and
+            // Input is read only while the highscore state is showing, so old and
             // current pad states only advance during that time and an edge test can pick up a
             // press made earlier.
-            if (Engine.GetCurrentState() == Engine.mStateMap["Highscore"] && StateHighscore.State != StateHighscore.DrawState.Loading)
+            if (Engine.GetCurrentState() == Engine.mStateMap["Highscore"])
             {
                 oldGp = curGp;
                 curGp = GamePad.GetState(Engine.PlayerStartIndex);

@@ -66,6 +66,17 @@ namespace PelroZa
             instance.RemoveListener(inputName, target);
         }
 
+        public static void RegisterControllerStatus(PlayerIndex playerIndex, ControllerDelegate target)
+        {
+            controllerCallbacks[(int)playerIndex] = target;
+        }
+
+        public static void UnregisterControllerStatus(PlayerIndex playerIndex, ControllerDelegate target)
+        {
+            if (controllerCallbacks[(int)playerIndex] == target)
+                controllerCallbacks[(int)playerIndex] = null;
+        }
+
         public static void CheckInput()
         {
             // Keyboard

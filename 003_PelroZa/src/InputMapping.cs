@@ -9,6 +9,17 @@ namespace PelroZa
     struct InputMapping
     {
         /// <summary>
+        /// The action names InputSetup binds, for InputManager.Register.
+        /// </summary>
+        public const string MenuAccept = "MenuAccept";
+        public const string MenuBack = "MenuBack";
+        public const string MenuUp = "MenuUp";
+        public const string MenuDown = "MenuDown";
+        public const string MenuLeft = "MenuLeft";
+        public const string MenuRight = "MenuRight";
+        public const string Start = "Start";
+
+        /// <summary>
         /// Flags so one mapping can carry both input kinds.
         /// </summary>
         [Flags()]

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
-using GameStateManagement;
 using Module_Basic_Entities;
 using System.Xml;
 
@@ -504,10 +503,10 @@ namespace PelroZa
             {
                 for (int y = 0; y < MapHeight; ++y)
                 {
-                    Tile t = mCollisionLayer.Tiles[x][y];
+                    Module_Basic_Entities.Tile t = mCollisionLayer.Tiles[x][y];
 
                     int level1 = t.Id;
-                    Tile m = mItemLayer.tiles[x][y];
+                    Module_Basic_Entities.Tile m = mItemLayer.tiles[x][y];
                     int level2 = m.Id;
                     int level3 = mConnectionLayer.tiles[x][y].Id;
 

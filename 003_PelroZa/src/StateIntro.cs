@@ -103,7 +103,7 @@ namespace PelroZa
 
         public override void Enter()
         {
-            Engine.SetClearColor(Microsoft.Xna.Framework.Graphics.Color.White);
+            Engine.SetClearColor(Microsoft.Xna.Framework.Color.White);
 
             // Handlers go only to the four pads flagged active on entering; pads connected later
             // are not registered.
@@ -124,7 +124,7 @@ namespace PelroZa
             Intro.Reset();
             State = IntroState.Logo;
 
-            Engine.SetClearColor(Microsoft.Xna.Framework.Graphics.Color.Black);
+            Engine.SetClearColor(Microsoft.Xna.Framework.Color.Black);
         }
 
         /// <summary>
@@ -133,14 +133,14 @@ namespace PelroZa
         /// </summary>
         IEnumerator<YieldAction> FadeScreen()
         {
-            Microsoft.Xna.Framework.Graphics.Color start = Microsoft.Xna.Framework.Graphics.Color.White;
-            Microsoft.Xna.Framework.Graphics.Color end = Microsoft.Xna.Framework.Graphics.Color.Black;
+            Microsoft.Xna.Framework.Color start = Microsoft.Xna.Framework.Color.White;
+            Microsoft.Xna.Framework.Color end = Microsoft.Xna.Framework.Color.Black;
 
             float weight = 0;
 
             while (weight < 1)
             {
-                Engine.SetClearColor(Microsoft.Xna.Framework.Graphics.Color.Lerp(start, end, weight));
+                Engine.SetClearColor(Microsoft.Xna.Framework.Color.Lerp(start, end, weight));
                 weight += Engine.mDt * 3;
                 yield return null;
             }

@@ -99,7 +99,7 @@ namespace PelroZa
         {
             // The current scene transitions to its end, and the result screen opens only once that
             // transition is done.
-            Animations[CurrentScene].TransitionToLastFromCurrent();
+            Animations[CurrentScene].TransitionToLastFromCurrent(0.1f);
 
             while (!Animations[CurrentScene].IsDone)
             {

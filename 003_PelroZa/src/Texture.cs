@@ -23,8 +23,8 @@ namespace PelroZa
         {
             // A 1x1 white texture that can be tinted and stretched to draw solid rectangles;
             // Initialize must run before Blank is used, or Blank stays null.
-            blank = new Texture2D(graphicsDevice, 1, 1, 1, TextureUsage.None, SurfaceFormat.Color);
-            blank.SetData(new Microsoft.Xna.Framework.Graphics.Color[] { Microsoft.Xna.Framework.Graphics.Color.White });
+            blank = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
+            blank.SetData(new Microsoft.Xna.Framework.Color[] { Microsoft.Xna.Framework.Color.White });
         }
         /// <summary>
         /// Retrives a texture by name.
