@@ -140,6 +140,8 @@ namespace PelroZa
             mSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null, World);
             
             mCurrentState.Draw();
+            if (Debug.GetFlag("TVSafe"))
+                mSpriteBatch.Draw(TVSafe, Vector2.Zero, Color.White);
 
             mSpriteBatch.End();
         }
@@ -175,6 +177,9 @@ namespace PelroZa
                     break;
                 case "StoryIntro":
                     mStateMap.Add(stateName, new StateStoryIntro());
+                    break;
+                case "StoryMode":
+                    mStateMap.Add(stateName, new StateStoryMode());
                     break;
                 default:
                     throw new Exception("State " + stateName + " is not defined");

@@ -243,7 +243,7 @@ namespace PelroZa
 				case MainMenuState.Story:
 					Engine.LevelDetails.LevelToLoad = 1;
 					Engine.LevelDetails.SurvivalMode = false;
-					Engine.ChangeState("PlayerSelect");
+					Engine.ChangeState("StoryMode");
 					State = MainMenuState.Main;
 					break;
 
