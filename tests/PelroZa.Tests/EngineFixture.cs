@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Concurrent;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using PelroZa;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PelroZa.Tests
+{
+    /// <summary>
+    /// The one Engine of the test run (its state is static), started and stepped on a thread of its
+    /// own, since the GL context belongs to the thread that made it.
+    /// </summary>
+    static class EngineFixture
+    {
+        static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        static Engine engine;
+
+        static EngineFixture()
+        {
+            var thread = new Thread(() => { foreach (var a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+            thread.Start();
+            Do(() => { engine = new Engine(); engine.RunOneFrame(); });
+        }
+
+        /// <summary>Runs the action on the engine's thread and waits for it.</summary>
+        public static void Do(Action action)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                work.Add(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (error != null)
+                throw new Exception("On the engine thread: " + error.Message, error);
+        }
+
+        /// <summary>Runs whole frames (update and draw) of the game.</summary>
+        public static void Frames(int count)
+        {
+            Do(() => { for (int i = 0; i < count; i++) engine.RunOneFrame(); });
+        }
+
+        /// <summary>Steps frames until the condition holds; false if it never does.</summary>
+        public static bool FramesUntil(Func<bool> condition, int max = 600)
+        {
+            bool met = false;
+            Do(() => { for (int i = 0; i < max && !(met = condition()); i++) engine.RunOneFrame(); });
+            return met;
+        }
+
+        /// <summary>
+        /// Presses and releases an action the way InputManager raises it for a pad, then lets a
+        /// frame run.
+        /// </summary>
+        public static void Press(string action, PlayerIndex index = PlayerIndex.One)
+        {
+            Do(() =>
+            {
+                object input = typeof(InputManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                var key = typeof(InputManager).GetMethod("KeyAction", new[] { typeof(string[]), typeof(Buttons), typeof(bool), typeof(PlayerIndex) });
+                key.Invoke(input, new object[] { new[] { action }, Buttons.A, true, index });
+                engine.RunOneFrame();
+                input = typeof(InputManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                key.Invoke(input, new object[] { new[] { action }, Buttons.A, false, index });
+                engine.RunOneFrame();
+            });
+        }
+
+        /// <summary>Enters a state by its registered name, as the game does.</summary>
+        public static void Change(string state)
+        {
+            Do(() => Engine.ChangeState(state));
+        }
+
+        public static State Current
+        {
+            get { State s = null; Do(() => s = Engine.GetCurrentState()); return s; }
+        }
+    }
+}
