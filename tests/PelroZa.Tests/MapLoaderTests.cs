@@ -11,6 +11,8 @@ using Xunit;
 
 namespace PelroZa.Tests
 {
+    using Tile = Module_Basic_Entities.Tile;
+
     /// <summary>
     /// The MapLoader against small FMP maps built here, and the shipped level maps and level XML
     /// files against what Level needs of them.
