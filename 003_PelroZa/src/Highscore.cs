@@ -388,16 +388,18 @@ namespace PelroZa
             hiscoreText.Clear();
 
             Highscores2.Highscore[] x;
+            // The chosen play type filters on the note; -1 shows every play type.
+            string note = gametypeFilter == -1 ? null : gametypes[gametypeFilter];
 
             // A local query lists every entry, up to 1000. The network query keeps unique entries
             // only and stops at 100.
             if (LocalOnly)
             {
-                x = Highscores2.Storage.Instance.QueryHighscores(null, ModeFilter, null, null, 1000);
+                x = Highscores2.Storage.Instance.QueryHighscores(null, ModeFilter, note, null, 1000);
             }
             else
             {
-                x = Highscores2.Storage.Instance.QueryUniqueHighscores(null, ModeFilter, null, null, 100);
+                x = Highscores2.Storage.Instance.QueryUniqueHighscores(null, ModeFilter, note, null, 100);
             }
 
             for (int i = 0; i < x.Length; i++)

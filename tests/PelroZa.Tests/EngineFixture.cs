@@ -19,16 +19,21 @@ namespace PelroZa.Tests
     {
         static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         static Engine engine;
-
-        static EngineFixture()
-        {
-            var thread = new Thread(() => { foreach (var a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true };
-            thread.Start();
-            Do(() => { engine = new Engine(); engine.RunOneFrame(); });
-        }
+        static bool started;
 
         /// <summary>Runs the action on the engine's thread and waits for it.</summary>
         public static void Do(Action action)
+        {
+            if (!started)
+            {
+                started = true;
+                new Thread(() => { foreach (var a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true }.Start();
+                Run(() => { engine = new Engine(); engine.RunOneFrame(); });
+            }
+            Run(action);
+        }
+
+        static void Run(Action action)
         {
             Exception error = null;
             using (var done = new ManualResetEventSlim())
