@@ -679,14 +679,13 @@ namespace PelroZa
             {
                 timeInGame += TimeStep;
 
-                // A clear in story mode waits ClearTimer (5 s) before the victory sequence. The
-                // timer keeps running below 0, so DoVictoryStuff is started again on every frame
-                // after that.
+                // A clear in story mode waits ClearTimer (5 s) before the victory sequence, which
+                // starts once.
                 if (this.LevelClear && !Engine.LevelDetails.SurvivalMode)
                 {
             
                     ClearTimer -= TimeStep;
-                    if (ClearTimer <= 0.0f)
+                    if (ClearTimer <= 0.0f && !Engine.LevelDetails.LevelDone)
                     {
                         Engine.LevelDetails.LevelDone = true;
                         Engine.StartCoroutine(DoVictoryStuff());

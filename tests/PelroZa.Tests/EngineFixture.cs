@@ -20,6 +20,7 @@ namespace PelroZa.Tests
         static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         static Engine engine;
         static bool started;
+        static Thread thread;
 
         /// <summary>Runs the action on the engine's thread and waits for it.</summary>
         public static void Do(Action action)
@@ -27,7 +28,10 @@ namespace PelroZa.Tests
             if (!started)
             {
                 started = true;
-                new Thread(() => { foreach (var a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true }.Start();
+                // The storage stand-in keeps the highscore table under this folder, not the user's.
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pelroza-tests-" + Guid.NewGuid()));
+                thread = new Thread(() => { foreach (var a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+                thread.Start();
                 Run(() => { engine = new Engine(); engine.RunOneFrame(); });
             }
             Run(action);
@@ -35,6 +39,11 @@ namespace PelroZa.Tests
 
         static void Run(Action action)
         {
+            if (Thread.CurrentThread == thread)
+            {
+                action();
+                return;
+            }
             Exception error = null;
             using (var done = new ManualResetEventSlim())
             {
@@ -45,17 +54,35 @@ namespace PelroZa.Tests
                 throw new Exception("On the engine thread: " + error.Message, error);
         }
 
+        static readonly MethodInfo update = typeof(Game).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly MethodInfo draw = typeof(Game).GetMethod("Draw", BindingFlags.NonPublic | BindingFlags.Instance);
+        static TimeSpan total;
+
+        /// <summary>
+        /// One frame of 1/60 s without waiting for the clock: an update, and a draw every fourth
+        /// frame.
+        /// </summary>
+        static void Step()
+        {
+            TimeSpan frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
+            total += frame;
+            GameTime time = new GameTime(total, frame);
+            update.Invoke(engine, new object[] { time });
+            if (total.Ticks / frame.Ticks % 4 == 0)
+                draw.Invoke(engine, new object[] { time });
+        }
+
         /// <summary>Runs whole frames (update and draw) of the game.</summary>
         public static void Frames(int count)
         {
-            Do(() => { for (int i = 0; i < count; i++) engine.RunOneFrame(); });
+            Do(() => { for (int i = 0; i < count; i++) Step(); });
         }
 
         /// <summary>Steps frames until the condition holds; false if it never does.</summary>
         public static bool FramesUntil(Func<bool> condition, int max = 600)
         {
             bool met = false;
-            Do(() => { for (int i = 0; i < max && !(met = condition()); i++) engine.RunOneFrame(); });
+            Do(() => { for (int i = 0; i < max && !(met = condition()); i++) Step(); });
             return met;
         }
 
@@ -70,10 +97,10 @@ namespace PelroZa.Tests
                 object input = typeof(InputManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 var key = typeof(InputManager).GetMethod("KeyAction", new[] { typeof(string[]), typeof(Buttons), typeof(bool), typeof(PlayerIndex) });
                 key.Invoke(input, new object[] { new[] { action }, Buttons.A, true, index });
-                engine.RunOneFrame();
+                Step();
                 input = typeof(InputManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 key.Invoke(input, new object[] { new[] { action }, Buttons.A, false, index });
-                engine.RunOneFrame();
+                Step();
             });
         }
 
