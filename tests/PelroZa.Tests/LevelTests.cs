@@ -56,7 +56,15 @@ namespace PelroZa.Tests
         public void StoryLevelEndsWhenItsWavesAreClearedAndGoesOnToTheNext()
         {
             Play(1, false);
-            Assert.True(Reaches<StateResult>(9000), "level 1 was not cleared");
+            // Each second every enemy out is shot down, so the waves end whatever the AI does.
+            int frame = 0;
+            Assert.True(EngineFixture.FramesUntil(() =>
+            {
+                if (++frame % 60 == 0)
+                    foreach (Enemy e in Level.EnemyManager.Enemies.Where(e => e.IsAlive).ToList())
+                        e.RegisterHit(BulletType.Nuke, 1);
+                return Engine.GetCurrentState() is StateResult;
+            }, 9000), "level 1 was not cleared");
             Assert.False(Engine.LevelDetails.GameOver);
             Assert.True(Level.LevelClear);
             Assert.True(Level.enemiesKilled > 0);
