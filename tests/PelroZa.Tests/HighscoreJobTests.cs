@@ -42,6 +42,18 @@ namespace PelroZa.Tests
             return texts;
         }
 
+        /// <summary>A new highscore screen on its menu, driven by pad one.</summary>
+        static void OpenHighscoreMenu()
+        {
+            EngineFixture.Do(() =>
+            {
+                StateHighscore.State = Highscorestate.Menu;
+                Engine.mStateMap["Highscore"] = new StateHighscore();
+                Engine.PlayerStartIndex = PlayerIndex.One;
+                Engine.ChangeState("Highscore");
+            });
+        }
+
         static void Details(bool survival, bool coop, bool hardcore, bool guest2, int score, string name1 = "Ann", string name2 = "Bob")
         {
             LevelDetails d = Engine.LevelDetails;
@@ -142,14 +154,9 @@ namespace PelroZa.Tests
         [Fact]
         public void HighscoreScreenListsDefaultsAndFiltersByPlayType()
         {
-            EngineFixture.Do(() =>
-            {
-                StateHighscore.State = Highscorestate.Menu;
-                Engine.mStateMap["Highscore"] = new StateHighscore();
-                Engine.PlayerStartIndex = PlayerIndex.One;
-                Engine.ChangeState("Highscore");
-                Engine.Highscore.AddHighscore("Ivy", 99, "Survival", "Co-Op", Day);
-            });
+            // Entering seeds the empty table with its default rows.
+            OpenHighscoreMenu();
+            EngineFixture.Do(() => Engine.Highscore.AddHighscore("Ivy", 99, "Survival", "Co-Op", Day));
             EngineFixture.Press("MenuDown");
             EngineFixture.Press("MenuAccept");
             Assert.Equal(Highscorestate.SurvivalOffline, StateHighscore.State);
@@ -172,12 +179,7 @@ namespace PelroZa.Tests
         public void OnlineListNeedsTheFullGameAndShowsWhatTheSessionShares()
         {
             // The online entry of the trial leads to the buy screen.
-            EngineFixture.Do(() =>
-            {
-                StateHighscore.State = Highscorestate.Menu;
-                Engine.mStateMap["Highscore"] = new StateHighscore();
-                Engine.ChangeState("Highscore");
-            });
+            OpenHighscoreMenu();
             EngineFixture.Press("MenuUp");
             EngineFixture.Press("MenuAccept");
             Assert.True(EngineFixture.FramesUntil(() => Engine.GetCurrentState() is StateBuy, 120));
@@ -208,12 +210,7 @@ namespace PelroZa.Tests
                 EngineFixture.Frames(2);
                 Assert.True(Storage.Instance.QueryHighscores("Kim", null).Single().Network);
 
-                EngineFixture.Do(() =>
-                {
-                    StateHighscore.State = Highscorestate.Menu;
-                    Engine.mStateMap["Highscore"] = new StateHighscore();
-                    Engine.ChangeState("Highscore");
-                });
+                OpenHighscoreMenu();
                 EngineFixture.Press("MenuUp");
                 EngineFixture.Press("MenuAccept");
                 Assert.Equal(Highscorestate.SurvivalOnline, StateHighscore.State);
