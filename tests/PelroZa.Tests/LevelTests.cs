@@ -75,6 +75,18 @@ namespace PelroZa.Tests
         }
 
         [Fact]
+        public void DebrisTakenIntoARelayDropsOntoTheRecycleStation()
+        {
+            Play(5, false);
+            EngineFixture.Frames(240);
+            int before = Level.recycleList[0].collectedStuff;
+            EngineFixture.Do(() => Level.debrisList[Level.maxShells].Reset(new Vector2(60, 13 * 48 + 8), new Vector2(-200, 0),
+                new Animation("Sprites/Trash/debris1", 8)));
+            Assert.True(EngineFixture.FramesUntil(() => Level.recycleList[0].collectedStuff > before, 300), "the debris did not reach the station");
+            EngineFixture.Change("MainMenu");
+        }
+
+        [Fact]
         public void CleanerLosingHerLifeEndsTheGame()
         {
             Play(2, false);
