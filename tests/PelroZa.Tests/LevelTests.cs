@@ -87,6 +87,21 @@ namespace PelroZa.Tests
         }
 
         [Fact]
+        public void SwitchHandsTheLonePlayerTheOtherCharacter()
+        {
+            Play(1, false, shooterChosen: true);
+            EngineFixture.Frames(240);
+            EngineFixture.Do(() => Level.SwitchActive = true);
+            EngineFixture.Frames(1);
+            Assert.True(Level.Cleaner.Playable && !Level.Player.Playable);
+            Assert.True(Engine.LevelDetails.cleanerChosen && !Engine.LevelDetails.shooterChosen);
+            EngineFixture.Do(() => Level.SwitchActive = true);
+            EngineFixture.Frames(1);
+            Assert.True(Level.Player.Playable && !Level.Cleaner.Playable);
+            EngineFixture.Change("MainMenu");
+        }
+
+        [Fact]
         public void CleanerLosingHerLifeEndsTheGame()
         {
             Play(2, false);
