@@ -59,14 +59,16 @@ namespace PelroZa.Tests
         static TimeSpan total;
 
         /// <summary>
-        /// One frame of 1/60 s without waiting for the clock: an update, and a draw every fourth
-        /// frame.
+        /// One frame of 1/60 s without waiting for the clock: what Game.Tick does for a frame
+        /// (the dispatcher, which hands finished sound voices back, and an update), and a draw
+        /// every fourth frame.
         /// </summary>
         static void Step()
         {
             TimeSpan frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
             total += frame;
             GameTime time = new GameTime(total, frame);
+            FrameworkDispatcher.Update();
             update.Invoke(engine, new object[] { time });
             if (total.Ticks / frame.Ticks % 4 == 0)
                 draw.Invoke(engine, new object[] { time });
