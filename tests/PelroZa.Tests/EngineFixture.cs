@@ -106,6 +106,18 @@ namespace PelroZa.Tests
             });
         }
 
+        /// <summary>Steps frames until the game is in a state of type T.</summary>
+        public static bool Reaches<T>(int frames = 300) where T : State
+        {
+            return FramesUntil(() => Engine.GetCurrentState() is T, frames);
+        }
+
+        /// <summary>A private field of a game object.</summary>
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
         /// <summary>Enters a state by its registered name, as the game does.</summary>
         public static void Change(string state)
         {

@@ -30,15 +30,10 @@ namespace PelroZa.Tests
             EngineFixture.Frames(2);
         }
 
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-        }
-
         static string[] ListedTexts()
         {
             string[] texts = null;
-            EngineFixture.Do(() => texts = ((IEnumerable)Field(Engine.Highscore, "hiscoreText")).Cast<Text>().Select(t => t.Str).ToArray());
+            EngineFixture.Do(() => texts = ((IEnumerable)EngineFixture.Field(Engine.Highscore, "hiscoreText")).Cast<Text>().Select(t => t.Str).ToArray());
             return texts;
         }
 
@@ -185,8 +180,7 @@ namespace PelroZa.Tests
             Assert.True(EngineFixture.FramesUntil(() => Engine.GetCurrentState() is StateBuy, 120));
 
             // Sessions left by earlier tests are dropped, so the game hosts the only one.
-            typeof(NetworkSession).GetField("sessions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null).GetType().GetMethod("Clear")
-                .Invoke(typeof(NetworkSession).GetField("sessions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), null);
+            ((IList)typeof(NetworkSession).GetField("sessions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             Guide.IsTrialMode = false;
             try
             {
@@ -194,7 +188,7 @@ namespace PelroZa.Tests
                 EngineFixture.Change("MainMenu");
                 EngineFixture.Frames(2);
                 Assert.True(Engine.Highscore.OnlineEnabled);
-                Assert.Equal(true, Field(Engine.Highscore, "CanRefresh"));
+                Assert.Equal(true, EngineFixture.Field(Engine.Highscore, "CanRefresh"));
 
                 // A second gamer joins, receives the table and sends an entry of its own.
                 NetworkSession peer = NetworkSession.Join(NetworkSession.Find(NetworkSessionType.PlayerMatch, 1, null).Single());

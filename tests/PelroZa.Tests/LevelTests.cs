@@ -35,17 +35,12 @@ namespace PelroZa.Tests
             });
         }
 
-        static bool Reaches<T>(int frames) where T : State
-        {
-            return EngineFixture.FramesUntil(() => Engine.GetCurrentState() is T, frames);
-        }
-
         /// <summary>Presses accept every half second until the state is reached.</summary>
         static bool AcceptUntil<T>(int presses = 40) where T : State
         {
             for (int i = 0; i < presses; i++)
             {
-                if (Reaches<T>(30))
+                if (EngineFixture.Reaches<T>(30))
                     return true;
                 EngineFixture.Press("MenuAccept");
             }
@@ -114,7 +109,7 @@ namespace PelroZa.Tests
             EngineFixture.Frames(60);
             EngineFixture.Do(() => Level.OnCleanerHit(enemy));
             Assert.True(EngineFixture.FramesUntil(() => Engine.LevelDetails.GameOver, 5));
-            Assert.True(Reaches<StateResult>(600));
+            Assert.True(EngineFixture.Reaches<StateResult>(600));
             Assert.True(AcceptUntil<StateMainMenu>());
         }
 
@@ -126,7 +121,7 @@ namespace PelroZa.Tests
             Assert.True(EngineFixture.FramesUntil(() => (boss = Level.EnemyManager.Enemies.OfType<EnemyBoss>().FirstOrDefault(e => e.IsAlive)) != null, 600));
             EngineFixture.Do(() => { while (boss.Life > 0) boss.RegisterHit(BulletType.Bomb, 1); });
 
-            Assert.True(Reaches<StateWin>(1200), "no outro after the boss died");
+            Assert.True(EngineFixture.Reaches<StateWin>(1200), "no outro after the boss died");
             Assert.False(Engine.LevelDetails.GameOver);
             Assert.True(AcceptUntil<StateResult>());
             Assert.True(AcceptUntil<StateMainMenu>());
@@ -152,20 +147,20 @@ namespace PelroZa.Tests
             // A pad of a chosen role that disconnects pauses the game.
             FieldInfo connected = typeof(InputManager).GetField("controllerConnected", BindingFlags.NonPublic | BindingFlags.Static);
             EngineFixture.Do(() => ((bool[])connected.GetValue(null))[0] = true);
-            Assert.True(Reaches<StatePause>(5));
+            Assert.True(EngineFixture.Reaches<StatePause>(5));
 
             EngineFixture.Press("MenuAccept");
-            Assert.True(Reaches<StateIngame>(60));
+            Assert.True(EngineFixture.Reaches<StateIngame>(60));
 
             float before = Level.timeInGame;
             EngineFixture.Do(() => Engine.LevelDetails.Paused = true);
-            Assert.True(Reaches<StatePause>(5));
+            Assert.True(EngineFixture.Reaches<StatePause>(5));
             EngineFixture.Press("MenuDown");
             EngineFixture.Press("MenuAccept");
             Assert.True(EngineFixture.FramesUntil(() => Engine.GetCurrentState() is StateIngame && Level.timeInGame < before, 120), "no restart");
 
             EngineFixture.Do(() => Engine.LevelDetails.Paused = true);
-            Assert.True(Reaches<StatePause>(5));
+            Assert.True(EngineFixture.Reaches<StatePause>(5));
             EngineFixture.Press("MenuDown");
             EngineFixture.Press("MenuDown");
             EngineFixture.Press("MenuAccept");
@@ -174,7 +169,7 @@ namespace PelroZa.Tests
             Assert.IsType<StatePause>(EngineFixture.Current);
             EngineFixture.Press("MenuDown");
             EngineFixture.Press("MenuAccept");
-            Assert.True(Reaches<StateMainMenu>(60));
+            Assert.True(EngineFixture.Reaches<StateMainMenu>(60));
         }
     }
 }

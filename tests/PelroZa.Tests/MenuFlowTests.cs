@@ -1,4 +1,3 @@
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -11,16 +10,6 @@ namespace PelroZa.Tests
     /// </summary>
     public class MenuFlowTests
     {
-        static bool Reaches<T>(int frames = 300) where T : State
-        {
-            return EngineFixture.FramesUntil(() => Engine.GetCurrentState() is T, frames);
-        }
-
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-        }
-
         /// <summary>A new main menu on its list, driven by pad one.</summary>
         static StateMainMenu MainMenuList()
         {
@@ -31,7 +20,7 @@ namespace PelroZa.Tests
                 Engine.ChangeState("MainMenu");
             });
             EngineFixture.Press("MenuAccept");
-            Assert.True(EngineFixture.FramesUntil(() => Field(menu, "State").ToString() == "Main"));
+            Assert.True(EngineFixture.FramesUntil(() => EngineFixture.Field(menu, "State").ToString() == "Main"));
             return menu;
         }
 
@@ -39,7 +28,7 @@ namespace PelroZa.Tests
         public void StartPlaysLogoAndIntroThenOpensTheMainMenu()
         {
             EngineFixture.Do(() => { Engine.mStateMap["Intro"] = new StateIntro(); Engine.ChangeState("Intro"); });
-            Assert.True(Reaches<StateMainMenu>(900));
+            Assert.True(EngineFixture.Reaches<StateMainMenu>(900));
 
             // Start skips the whole sequence; accept ends the logo, then leaves the intro.
             EngineFixture.Do(() => { Engine.mStateMap["Intro"] = new StateIntro(); Engine.ChangeState("Intro"); });
@@ -48,7 +37,7 @@ namespace PelroZa.Tests
 
             EngineFixture.Do(() => { Engine.mStateMap["Intro"] = new StateIntro(); Engine.ChangeState("Intro"); });
             EngineFixture.Press("MenuAccept");
-            Assert.True(EngineFixture.FramesUntil(() => Field(Engine.GetCurrentState(), "State").ToString() == "Intro", 60));
+            Assert.True(EngineFixture.FramesUntil(() => EngineFixture.Field(Engine.GetCurrentState(), "State").ToString() == "Intro", 60));
             EngineFixture.Press("MenuAccept");
             Assert.IsType<StateMainMenu>(EngineFixture.Current);
         }
@@ -81,11 +70,11 @@ namespace PelroZa.Tests
         {
             StateMainMenu menu = MainMenuList();
             EngineFixture.Press("MenuBack");
-            Assert.True(EngineFixture.FramesUntil(() => Field(menu, "State").ToString() == "Splash"));
+            Assert.True(EngineFixture.FramesUntil(() => EngineFixture.Field(menu, "State").ToString() == "Splash"));
 
             MainMenuList();
             EngineFixture.Press("Buy");
-            Assert.True(Reaches<StateBuy>());
+            Assert.True(EngineFixture.Reaches<StateBuy>());
         }
 
         [Fact]
@@ -126,7 +115,7 @@ namespace PelroZa.Tests
             PlayerSelect(false);
             EngineFixture.Press("MenuRight");
             EngineFixture.Press("MenuAccept");
-            Assert.True(Reaches<StateStoryIntro>());
+            Assert.True(EngineFixture.Reaches<StateStoryIntro>());
             Assert.True(Engine.LevelDetails.cleanerChosen && !Engine.LevelDetails.shooterChosen);
             Assert.Equal(Gamer.SignedInGamers[PlayerIndex.One].Gamertag, Engine.LevelDetails.Player1Name);
             Assert.False(Engine.LevelDetails.Player1IsGuest);
@@ -135,7 +124,7 @@ namespace PelroZa.Tests
             PlayerSelect(true);
             EngineFixture.Press("Start", PlayerIndex.Two);
             EngineFixture.Press("MenuAccept");
-            Assert.True(Reaches<StateControlGuide>());
+            Assert.True(EngineFixture.Reaches<StateControlGuide>());
             Assert.True(Engine.LevelDetails.shooterChosen && Engine.LevelDetails.cleanerChosen);
             Assert.Equal(1, Engine.LevelDetails.cleanerIndex);
             Assert.Equal("Player 2", Engine.LevelDetails.Player2Name);
@@ -148,13 +137,13 @@ namespace PelroZa.Tests
             Assert.False(Engine.LevelDetails.SecondaryChosen);
             EngineFixture.Press("HardcoreMenu");
             EngineFixture.Press("MenuAccept");
-            Assert.True(Reaches<StateIngame>());
+            Assert.True(EngineFixture.Reaches<StateIngame>());
             Assert.True(Engine.LevelDetails.HardcoreMode);
             EngineFixture.Change("MainMenu");
 
             PlayerSelect(false);
             EngineFixture.Press("MenuBack");
-            Assert.True(Reaches<StateMainMenu>());
+            Assert.True(EngineFixture.Reaches<StateMainMenu>());
         }
 
         [Fact]
@@ -164,7 +153,7 @@ namespace PelroZa.Tests
             EngineFixture.Press("MenuAccept");
             Assert.IsType<StateStoryIntro>(EngineFixture.Current);
             EngineFixture.Press("Start");
-            Assert.True(Reaches<StateControlGuide>());
+            Assert.True(EngineFixture.Reaches<StateControlGuide>());
 
             EngineFixture.Do(() => { Engine.LevelDetails.SurvivalMode = false; Engine.LevelDetails.LevelToLoad = 1; });
             EngineFixture.Press("MenuAccept");
@@ -181,7 +170,7 @@ namespace PelroZa.Tests
             EngineFixture.Frames(10);
             Assert.True(Guide.IsTrialMode);
             EngineFixture.Press("MenuBack");
-            Assert.True(Reaches<StateMainMenu>());
+            Assert.True(EngineFixture.Reaches<StateMainMenu>());
         }
 
         [Fact]
@@ -191,7 +180,7 @@ namespace PelroZa.Tests
             {
                 EngineFixture.Change("Credits");
                 EngineFixture.Press(action);
-                Assert.True(Reaches<StateMainMenu>(), action);
+                Assert.True(EngineFixture.Reaches<StateMainMenu>(), action);
             }
         }
 
