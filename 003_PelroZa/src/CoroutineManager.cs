@@ -419,8 +419,6 @@ namespace PelroZa
 
 			// look for the running coroutine
 			Coroutine c;
-            // New, not yet ticked coroutines are not searched, so StopCoroutine does nothing for
-            // them until they have been moved in.
             if( coroutines.TryGetValue( cid, out c) )
             {
                 finishedCoroutines.Add(cid, c);
@@ -428,6 +426,12 @@ namespace PelroZa
             // then look for the pause coroutine
             else if (pausedCoroutines.TryGetValue(cid, out c))
             {
+                finishedCoroutines.Add(cid, c);
+            }
+            // then look for a new coroutine, which must not be moved in by the next Tick
+            else if (newCoroutines.TryGetValue(cid, out c))
+            {
+                newCoroutines.Remove(cid);
                 finishedCoroutines.Add(cid, c);
             }
         }
@@ -501,8 +505,10 @@ namespace PelroZa
         // running an pause coroutine dictionaries
         private void RemoveFinished()
         {
-            // go through the finished coroutines dictionary
-            foreach( KeyValuePair<CoroutineID, Coroutine> c in finishedCoroutines )
+            // go through the finished coroutines dictionary; a finalizer may stop more, which are
+            // gone through in the next pass
+            while (finishedCoroutines.Count > 0)
+            foreach( KeyValuePair<CoroutineID, Coroutine> c in new List<KeyValuePair<CoroutineID, Coroutine>>(finishedCoroutines) )
             {
                 // cleanup
                 c.Value.Cleanup();
@@ -512,10 +518,10 @@ namespace PelroZa
 
                 // remove it from the paused list
                 pausedCoroutines.Remove( c.Key );
-            }
 
-            // clear out the finished queue
-            finishedCoroutines.Clear();
+                // take it off the finished queue
+                finishedCoroutines.Remove( c.Key );
+            }
         }
         #endregion        
     }
