@@ -108,9 +108,8 @@ namespace PelroZa
             if(Animation.visible)
                 spriteBatch.Draw(Animation.mTexture, position + Level.Offset, source, Color.White, rotation, origin, scale, spriteEffects, 0.0f);
 
-            // frameIndex is clamped to Frames - 1 above, so this equality is never reached by
-            // advancing alone.
-            if (frameIndex == Animation.Frames && !Animation.mLoop)
+            // A non-looping animation has played once when its last frame is drawn.
+            if (frameIndex == Animation.Frames - 1 && !Animation.mLoop)
                 playedOnce = true;
         }
         // To Be Used For General Purposes
@@ -144,9 +143,8 @@ namespace PelroZa
             if (Animation.visible)
                 spriteBatch.Draw(Animation.mTexture, position, source, Color.White, animation.rotation, Vector2.Zero, 1.0f, spriteEffects, 0.0f);
             
-            // frameIndex is clamped to Frames - 1 above, so this equality is never reached by
-            // advancing alone.
-            if (frameIndex == Animation.Frames && !Animation.mLoop)
+            // A non-looping animation has played once when its last frame is drawn.
+            if (frameIndex == Animation.Frames - 1 && !Animation.mLoop)
                 playedOnce = true;
         }
     }

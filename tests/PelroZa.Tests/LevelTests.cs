@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace PelroZa.Tests
@@ -125,6 +126,26 @@ namespace PelroZa.Tests
             Assert.False(Engine.LevelDetails.GameOver);
             Assert.True(AcceptUntil<StateResult>());
             Assert.True(AcceptUntil<StateMainMenu>());
+        }
+
+        [Fact]
+        public void NonLoopingAnimationHasPlayedOnceAtItsLastFrame()
+        {
+            EngineFixture.Do(() =>
+            {
+                Engine.LevelDetails.Paused = false;
+                Animation animation = new Animation("Sprites/Effects/explo", 6) { mLoop = false, visible = false };
+                AnimationPlayer general = new AnimationPlayer(), boss = new AnimationPlayer();
+                general.PlayAnimation(animation);
+                boss.PlayAnimation(animation);
+                for (int i = 0; i < 10; i++)
+                {
+                    general.Draw(0.1f, Engine.mSpriteBatch, Vector2.Zero, SpriteEffects.None);
+                    boss.Draw(0.1f, Engine.mSpriteBatch, Vector2.Zero, SpriteEffects.None, 1, Vector2.Zero, 0);
+                }
+                Assert.True(general.playedOnce);
+                Assert.True(boss.playedOnce);
+            });
         }
 
         [Fact]
