@@ -189,11 +189,14 @@ namespace PelroZa
         public static void ResumeState()
         {
 
-            // The restored state is not entered again, and clearing input removes its listeners as
-            // well as the paused state's.
+            // The restored state is not entered again; clearing input removes the paused state's
+            // listeners, and the global bindings are registered again.
             mCurrentState.Exit();
             mCurrentState = previousState;
+            previousState = null;
             InputManager.Clear();
+            InputManager.Register("ToggleTVSafe", ToggleTVSafe, PlayerIndex.One);
+            InputManager.Register("TurnOffMusic", TurnOffMusic, PlayerIndex.One);
         }
 
         public static void PauseState(string state)
@@ -201,11 +204,14 @@ namespace PelroZa
             if (!mStateMap.ContainsKey(state))
                 AddState(state);
 
-            // The current state is neither exited nor cleared of listeners, so its handlers keep
-            // getting input under the pause state.
+            // The current state is not exited, but its listeners are cleared, so only the pause
+            // state and the global bindings get input.
             previousState = mCurrentState;
+            InputManager.Clear();
             mCurrentState = mStateMap[state];
             mCurrentState.Enter();
+            InputManager.Register("ToggleTVSafe", ToggleTVSafe, PlayerIndex.One);
+            InputManager.Register("TurnOffMusic", TurnOffMusic, PlayerIndex.One);
         }
 
         public static void ChangeState(string stateName)

@@ -39,6 +39,7 @@ namespace PelroZa
         private InputManager()
         {
             listeners = new Dictionary<string, List<Listener>>();
+            oldKeyboardState = Keyboard.GetState();
             oldGamePadStates = new GamePadState[4];
             oldGamePadStates[0] = GamePad.GetState(PlayerIndex.One);
             oldGamePadStates[1] = GamePad.GetState(PlayerIndex.Two);
@@ -48,8 +49,8 @@ namespace PelroZa
 
         public static void Clear()
         {
-            // Drops every listener; the new instance also takes fresh pad states, so held buttons
-            // raise no press event.
+            // Drops every listener; the new instance also takes fresh keyboard and pad states, so
+            // held keys and buttons raise no press event.
             instance = new InputManager();
         }
 
@@ -183,7 +184,8 @@ namespace PelroZa
                 List<Listener> l;
                 if (listeners.TryGetValue(name, out l))
                 {
-                    foreach (Listener listener in l)
+                    // A copy is gone through, so a listener may register or unregister meanwhile.
+                    foreach (Listener listener in l.ToArray())
                     {
                         // A listener receives only events from the player index it registered
                         // with.

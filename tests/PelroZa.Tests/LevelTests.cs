@@ -129,6 +129,26 @@ namespace PelroZa.Tests
         }
 
         [Fact]
+        public void OutroSkippedToTheResultsTakesNoMoreInput()
+        {
+            EngineFixture.Do(() =>
+            {
+                LevelDetails d = Engine.LevelDetails;
+                d.GameOver = false;
+                d.LevelToLoad = 10;
+                d.Player1IsGuest = d.Player2IsGuest = true;
+                Engine.PlayerStartIndex = PlayerIndex.One;
+            });
+            EngineFixture.Change("WinningScreen");
+            State outro = EngineFixture.Current;
+            EngineFixture.Press("MenuBack");
+            Assert.True(EngineFixture.Reaches<StateResult>());
+            EngineFixture.Press("MenuAccept");
+            Assert.Equal(0, (int)EngineFixture.Field(outro, "CurrentScene"));
+            Assert.True(AcceptUntil<StateMainMenu>());
+        }
+
+        [Fact]
         public void NonLoopingAnimationHasPlayedOnceAtItsLastFrame()
         {
             EngineFixture.Do(() =>
@@ -172,6 +192,13 @@ namespace PelroZa.Tests
 
             EngineFixture.Press("MenuAccept");
             Assert.True(EngineFixture.Reaches<StateIngame>(60));
+
+            // The global bindings take input again in the resumed game.
+            bool tvSafe = false;
+            EngineFixture.Do(() => tvSafe = Debug.GetFlag("TVSafe"));
+            EngineFixture.Press("ToggleTVSafe");
+            EngineFixture.Do(() => Assert.NotEqual(tvSafe, Debug.GetFlag("TVSafe")));
+            EngineFixture.Press("ToggleTVSafe");
 
             float before = Level.timeInGame;
             EngineFixture.Do(() => Engine.LevelDetails.Paused = true);

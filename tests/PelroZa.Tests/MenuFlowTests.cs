@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace PelroZa.Tests
@@ -144,6 +147,27 @@ namespace PelroZa.Tests
             PlayerSelect(false);
             EngineFixture.Press("MenuBack");
             Assert.True(EngineFixture.Reaches<StateMainMenu>());
+        }
+
+        [Fact]
+        public void KeyHeldOverAScreenChangeIsNoNewPress()
+        {
+            MainMenuList();
+            EngineFixture.Press("MenuDown");
+            // The keys MonoGame reports as down; no window events reach them in the tests.
+            List<Keys> down = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            try
+            {
+                EngineFixture.Do(() => down.Add(Keys.Enter));
+                Assert.True(EngineFixture.Reaches<StatePlayerSelect>());
+                EngineFixture.Frames(60);
+                Assert.IsType<StatePlayerSelect>(EngineFixture.Current);
+            }
+            finally
+            {
+                EngineFixture.Do(() => down.Remove(Keys.Enter));
+                EngineFixture.Frames(1);
+            }
         }
 
         [Fact]
