@@ -279,7 +279,10 @@ namespace PelroZa
 					switch (State)
 					{
 						case PlayerselectState.Regular:
-							Engine.StartCoroutine(TransitionState("MainMenu"));
+							if (!InTransition)
+							{
+								Engine.StartCoroutine(TransitionState("MainMenu"));
+							}
 							break;
 
 						case PlayerselectState.Hardcore:

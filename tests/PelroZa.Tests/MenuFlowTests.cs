@@ -147,6 +147,14 @@ namespace PelroZa.Tests
             PlayerSelect(false);
             EngineFixture.Press("MenuBack");
             Assert.True(EngineFixture.Reaches<StateMainMenu>());
+
+            // Back while the transition into the game runs changes nothing.
+            PlayerSelect(true);
+            EngineFixture.Press("MenuAccept");
+            EngineFixture.Press("MenuBack");
+            Assert.True(EngineFixture.Reaches<StateControlGuide>());
+            EngineFixture.Frames(10);
+            Assert.IsType<StateControlGuide>(EngineFixture.Current);
         }
 
         [Fact]
