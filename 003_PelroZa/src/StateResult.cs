@@ -59,8 +59,8 @@ namespace PelroZa {
                     case ResultState.PrePhase:
                         State = ResultState.ReallyScore;
                         break;
-                    // An already running SpinAndWait still sets its own next state after its wait,
-                    // which can overwrite the state chosen here.
+                    // An already running SpinAndWait sets its own next state after its wait only
+                    // where no press has gone past it.
                     case ResultState.ReallyScore:
                         Score.Finish();
                         State = ResultState.MamaScore;
@@ -142,7 +142,7 @@ namespace PelroZa {
                 case ResultState.Ready:
                     // Ready moves on only after Exiting starts the foreground transition and that
                     // transition ends.
-                    if (Foreground.IsDone) {
+                    if (Exiting && Foreground.IsDone) {
                         NextLevel();
                     }
                     break;
@@ -226,7 +226,8 @@ namespace PelroZa {
             }
             Engine.Sound.Stop("result_counter");
             yield return new WaitForUpdate(wait);
-            State = nextState;
+            if (State < nextState)
+                State = nextState;
             IsSpinning = false;
         }
 
