@@ -248,9 +248,9 @@ namespace PelroZa
         /// </summary>
         public void Update(GameTime gameTime)
         {
-            // Input is read only while the highscore state is showing, so old and
-            // current pad states only advance during that time and an edge test can pick up a
-            // press made earlier.
+            // Input is acted on only while the highscore state is showing; the current pad and
+            // keyboard states are kept up to date meanwhile, so a button held on entering is no
+            // fresh press.
             if (Engine.GetCurrentState() == Engine.mStateMap["Highscore"])
             {
                 oldGp = curGp;
@@ -381,6 +381,11 @@ namespace PelroZa
                     BuildHighscoreTexts();
                 }
             }
+            else
+            {
+                curGp = GamePad.GetState(Engine.PlayerStartIndex);
+                curKb = Keyboard.GetState(Engine.PlayerStartIndex);
+            }
         }
 
         public void BuildHighscoreTexts()
@@ -402,9 +407,13 @@ namespace PelroZa
                 x = Highscores2.Storage.Instance.QueryUniqueHighscores(null, ModeFilter, note, null, 100);
             }
 
+            // The run CheckIfHighscore found is marked where this list shows it, or not at all.
+            MarkedScore = -4;
             for (int i = 0; i < x.Length; i++)
             {
                 Highscores2.Highscore hiScore = x[i];
+                if (MarkedScore < 0 && hiScore.Date == Engine.LevelDetails.Time && hiScore.Gamertag == Engine.LevelDetails.Name && hiScore.Score == Engine.LevelDetails.Score)
+                    MarkedScore = i * 4;
                 // Each score adds four texts in the order rank, name, note and score, so row i
                 // takes indices 4i to 4i+3. MarkedScore and the highlight test in DrawTexts depend
                 // on this order.
@@ -544,10 +553,9 @@ namespace PelroZa
                     if (spriteFont.MeasureString(s).X > MaxTextWidth)
                     {
                         string buffer = s;
-                        // Characters are cut from the end until the text fits MaxTextWidth, then
-                        // "..." is added, so the final string can be slightly wider than the
-                        // limit.
-                        while (spriteFont.MeasureString(buffer).X > MaxTextWidth)
+                        // Characters are cut from the end until the text with "..." added fits
+                        // MaxTextWidth.
+                        while (spriteFont.MeasureString(buffer + "...").X > MaxTextWidth)
                         {
                             buffer = buffer.Remove(buffer.Length - 1, 1);
                         }

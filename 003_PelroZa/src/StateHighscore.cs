@@ -44,7 +44,7 @@ namespace PelroZa
             OverlayBottom = new Sprite("Sprites/Highscore/OverlayBottom", new Vector2(200, 602));
             Marker = new Sprite("Sprites/MainMenu/marker");
 
-            // The marker starts hidden and Enter fades it in over 0.3 s.
+            // The marker starts hidden and Enter fades it in over 0.3 s when the menu shows.
             Marker.SetAlpha(0);
 
         }
@@ -53,7 +53,9 @@ namespace PelroZa
         {
             Engine.Sound.Play("menu_bgm", true);
             
-            Engine.StartCoroutine(Marker.FadeOverTime(0.3f, 1));
+            // The marker fades in only over the menu; a list opened directly keeps it hidden.
+            if (State == Highscorestate.Menu)
+                Engine.StartCoroutine(Marker.FadeOverTime(0.3f, 1));
 
             // Only the starting player's pad drives this screen; ChangeState clears all listeners,
             // so they are registered again on every Enter.
