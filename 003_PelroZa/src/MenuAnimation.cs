@@ -247,6 +247,7 @@ namespace PelroZa
             this.Transitions.Clear();
             this.CurrentFrame = 0;
             this.Time = 0;
+            this.InterpolationValue = 0;
             this.Done = false;
             // Reparsing loads the sprite again.
             this.ParseFile(Source);
@@ -274,6 +275,10 @@ namespace PelroZa
         public void TransitionToLastFromCurrent(float transitiontime)
         {
             this.Paused = false;
+            // The last transition eases from the pose drawn now.
+            this.StartPosition = Image.Position;
+            this.StartAlpha = Image.mColor.A / 255f;
+            this.InterpolationValue = 0;
             this.CurrentFrame = this.Transitions.Count - 1;
             this.TransitionTime = transitiontime;
             this.TargetPosition = FinalState.TargetPosition;
@@ -383,6 +388,7 @@ namespace PelroZa
                 TargetPosition = Transitions[0].TargetPosition;
                 TargetAlpha = Transitions[0].TargetAlpha;
                 TransitionTime = Transitions[0].TransitionTime;
+                InterpolationMode = Transitions[0].InterpolationMode;
                 Frames = Transitions.Count;
                 return;
             }
