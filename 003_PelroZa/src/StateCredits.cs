@@ -9,6 +9,7 @@ namespace PelroZa
     {
         MenuAnimationManager Background;
         MenuAnimationManager Foreground;
+        bool Leaving;
 
         public StateCredits()
         {            
@@ -36,16 +37,18 @@ namespace PelroZa
             InputManager.Register("MenuBack", AnyButton, Engine.PlayerStartIndex);
 
             Foreground.Reset();
+            Leaving = false;
         }
 
         public override void Exit() {}
 
         void AnyButton(Buttons buttons, PlayerIndex gamePadIndex, Keys key, bool pressed)
         {
-            if (pressed)
+            if (pressed && !Leaving)
             {
                 Engine.Sound.PlaySound("Menu_Back");
-                // Every press starts a separate GoBack coroutine.
+                // Only the first press starts GoBack.
+                Leaving = true;
                 Engine.StartCoroutine(GoBack());
             }
         }

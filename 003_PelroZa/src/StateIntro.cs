@@ -123,6 +123,7 @@ namespace PelroZa
             Logo.Reset();
             Intro.Reset();
             State = IntroState.Logo;
+            PressedOnce = false;
 
             Engine.SetClearColor(Microsoft.Xna.Framework.Color.Black);
         }
@@ -144,6 +145,7 @@ namespace PelroZa
                 weight += Engine.mDt * 3;
                 yield return null;
             }
+            Engine.SetClearColor(end);
         }
     }
 }

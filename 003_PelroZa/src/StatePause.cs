@@ -107,7 +107,10 @@ namespace PelroZa
                 switch (State)
                 {
                     case PauseState.MainPause:
-                        // Selection wraps between 1 and Selections.
+                        // Selection wraps between 1 and Selections, and stays on the controls
+                        // entry while its view is shown.
+                        if (Switch)
+                            break;
                         if (Selection > 1)
                         {
                             Selection--;
@@ -127,6 +130,8 @@ namespace PelroZa
                 switch (State)
                 {
                     case PauseState.MainPause:
+                        if (Switch)
+                            break;
                         if (Selection < Selections)
                         {
                             Selection++;
