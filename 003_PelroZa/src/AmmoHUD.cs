@@ -41,9 +41,9 @@ namespace PelroZa
 
         public void Update(GameTime gameTime, int shotsFired)
         {
-            // Integer division before the float store: with 3 shots fired, (101 - 3) / 2 = 49
-            // icons stay visible. The 101 does not use maxAmmo.
-            float currAmmo = ((101 - shotsFired) / 2);
+            // Integer division before the float store: with 100 rounds and 3 shots fired,
+            // (101 - 3) / 2 = 49 icons stay visible.
+            float currAmmo = ((maxAmmo + 1 - shotsFired) / 2);
             for (int i = 0; i < ammoList.Count; i++)
             {
                 if (i >= currAmmo)

@@ -245,9 +245,9 @@ namespace PelroZa
                 CleanDistance -= 0.05f;
                 CleanDistance = MathHelper.Clamp(CleanDistance, MinCleanDistance, 300);
                 TileX = (int)Position.X / Tile.Width;
-                // TileY is measured from the vertical centre of the bounds, corrected by the
-                // level's vertical offset, so it names the row the cleaner stands in.
-                TileY = (BoundingRectangle.Center.Y - (int)Level.Offset.Y) / Tile.Height;
+                // TileY is measured from the vertical centre of the bounds, in level space like
+                // the position, so it names the row the cleaner stands in.
+                TileY = BoundingRectangle.Center.Y / Tile.Height;
 
                 if (!Engine.LevelDetails.LevelDone)
                 {
@@ -576,7 +576,7 @@ namespace PelroZa
                                     {
                                         TileCollision collision = Level.GetCollision(x, y);
 
-                                        if (collision != TileCollision.JumpTileLeft ||
+                                        if (collision != TileCollision.JumpTileLeft &&
                                             collision != TileCollision.JumpTileRight)
                                         {
                                             depthWidth = BoundingRectangle.GetIntersectionDepth(Engine.AnimationManager.Dirtpatches[k].BoundingRectangle);

@@ -173,9 +173,8 @@ namespace PelroZa
         {
             if (active)
             {
-                // The row is measured from the bounding box center after removing the level's Y
-                // offset.
-                TileY = (this.BoundingRectangle.Center.Y - (int)Level.Offset.Y) / Tile.Height;
+                // The row is measured from the bounding box center, in level space.
+                TileY = this.BoundingRectangle.Center.Y / Tile.Height;
 
 
 

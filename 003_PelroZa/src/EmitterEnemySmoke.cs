@@ -48,8 +48,8 @@ namespace PelroZa
                 // This is integer division; the fraction is dropped before the result becomes a
                 // float.
                 float yDir = ((CurrentSpawn * CurrentSpawn) / 4);
-                // X offset feeds both coordinates, so puffs fan out diagonally.
-                Vector2 pos = new Vector2(xDir + Offset, xDir + Offset + yDir);
+                // Each puff starts at its spawner's height and sinks further with each spawn.
+                Vector2 pos = new Vector2(xDir + Offset, p.Y + yDir);
                 pos = pos + Position;
                 Engine.AnimationManager.AddAnimation("EnemySmoke", pos);
                 CurrentSpawn++;

@@ -700,7 +700,7 @@ namespace PelroZa
                     LaughMeter -= TimeStep;
                 }
 
-                MathHelper.Clamp(LaughMeter, 0, 7);
+                LaughMeter = MathHelper.Clamp(LaughMeter, 0, 7);
 
                 // Span drives the screen shake. It is clamped to 0..CameraShake and is eased
                 // toward 0 only every 0.04 s: by 1 per tick above 3, by 0.5 below 3. Example: Span
@@ -1810,8 +1810,8 @@ namespace PelroZa
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
             float tempDt = Engine.mDt;
-            MathHelper.Clamp(AmplitudeX, -10, 10);
-            MathHelper.Clamp(AmplitudeY, -10, 10);
+            AmplitudeX = MathHelper.Clamp(AmplitudeX, -10, 10);
+            AmplitudeY = MathHelper.Clamp(AmplitudeY, -10, 10);
             if(AmplitudeY > 15.0f)
                 AmplitudeY = 0.0f;
 

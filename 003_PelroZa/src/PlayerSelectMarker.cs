@@ -103,11 +103,11 @@ namespace PelroZa
 			}
 			Icon.Position = Position;
 
-			// Characters are removed from the end until the text is no wider than 210 pixels, then
-			// "..." is added.
+			// Characters are removed from the end until the text with "..." added is no wider than
+			// 210 pixels.
 			if (Font.MeasureString(DisplayText).X > MaxTextWidth)
 			{
-				while (Font.MeasureString(DisplayText).X > MaxTextWidth)
+				while (Font.MeasureString(DisplayText + "...").X > MaxTextWidth)
 				{
 					DisplayText = DisplayText.Remove(DisplayText.Length - 1, 1);
 				}

@@ -122,10 +122,11 @@ namespace PelroZa
         public void Update()
         {
             // The audio engine must be updated every frame; afterwards, stopped cues are dropped
-            // so the list does not grow without bound while paused ones are kept to allow Resume.
+            // and disposed so the list does not grow without bound while paused ones are kept to
+            // allow Resume.
             AudioEngine.Update();
             // Clean up old sounds.
-            SoundCue.RemoveAll(e => !e.IsPlaying && !e.IsPaused);
+            SoundCue.RemoveAll(e => { if (e.IsPlaying || e.IsPaused) return false; e.Dispose(); return true; });
         }
     }
 }
