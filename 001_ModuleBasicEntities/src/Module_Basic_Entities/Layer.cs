@@ -83,10 +83,11 @@ namespace Module_Basic_Entities
 
             int tileStripHeight = TileStripTexture.Height / linhas;
 
-            // Cells are added row by row, left to right, so cell index = row * colunas + column.
-            for (int y = 0; y < TileStripTexture.Height; y += tileStripHeight)
+            // Cells are added row by row, left to right, so cell index = row * colunas + column;
+            // pixels left over at the right or bottom edge make no cell.
+            for (int y = 0; y + tileStripHeight <= TileStripTexture.Height; y += tileStripHeight)
             {
-                for (int x = 0; x < TileStripTexture.Width; x += tileStripWidth)
+                for (int x = 0; x + tileStripWidth <= TileStripTexture.Width; x += tileStripWidth)
                 {
                     tileSourceRectangles.Add(new Rectangle(x, y, tileStripWidth, tileStripHeight));
                 }

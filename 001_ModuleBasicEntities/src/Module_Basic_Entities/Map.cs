@@ -93,8 +93,8 @@ namespace Module_Basic_Entities
         }
 
         /// <summary>
-        /// Looks only at the direct children of the map, and moves the shared counter past every
-        /// layer it sees.
+        /// Looks through the children of the map and the maps nested in it, and moves the shared
+        /// counter past every layer it sees.
         /// </summary>
         private Layer GetLayerAt(Map map, int index, ref int curIndex)
         {
@@ -103,11 +103,15 @@ namespace Module_Basic_Entities
             foreach (MapComponent m in map._children)
             {
                 if (m is Layer)
+                {
                     if (curIndex++ == index)
                     {
                         l = (Layer)m;
                         break;
                     }
+                }
+                else if ((l = GetLayerAt((Map)m, index, ref curIndex)) != null)
+                    break;
             }
 
             return l;
