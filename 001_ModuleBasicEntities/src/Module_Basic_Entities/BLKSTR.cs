@@ -26,9 +26,7 @@ namespace Module_Basic_Entities
         /// </summary>
         public override string ToString()
         {
-            string info = "";
-            info = "Block Informations:\nUser1: " + User1 + "\nUser2: " + User2 + "\n";
-            return info;
+            return "Block Informations:\nUser1: " + User1 + "\nUser2: " + User2 + "\n";
         }
     }
 }

@@ -28,7 +28,6 @@ namespace Module_Basic_Entities
         /// </summary>
         public Layer(List<List<Tile>> list, int mapWidth, int mapHeight, List<BLKSTR> blocks)
         {
-            Tiles = new List<List<Tile>>();
             this.tiles = list;
             this.MapWidth = mapWidth;
             this.MapHeight = mapHeight;

@@ -39,13 +39,13 @@ namespace Module_Basic_Entities
         /// The child is initialised before it is added, so a nested map arrives with an empty child
         /// list.
         /// </summary>
-        public override void Add<MapComponent>(MapComponent c)
+        public override void Add<T>(T c)
         {
             c.Init();
             _children.Add(c);
         }
 
-        public override void Remove<MapComponent>(MapComponent c)
+        public override void Remove<T>(T c)
         {
             _children.Remove(c);
         }

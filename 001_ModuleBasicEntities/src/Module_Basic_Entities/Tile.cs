@@ -64,9 +64,7 @@ namespace Module_Basic_Entities
 
         public override string ToString()
         {
-            string info = "";
-            info = "Tile Informations:\nId: " + Id + "\nWalkable: " + Walkable + "\nPosition: " + Position + "\n";
-            return info;
+            return "Tile Informations:\nId: " + Id + "\nWalkable: " + Walkable + "\nPosition: " + Position + "\n";
         }
     }
 
