@@ -471,12 +471,12 @@ namespace PelroZa
 
                     if (rayDistance.HasValue && rayDistance.Value < hitDistance)
                     {
-                        hitDistance = (float)rayDistance.Value;
+                        hitDistance = rayDistance.Value;
                     }
 
                     if (rayDistance2.HasValue && rayDistance2.Value < hitDistance)
                     {
-                        hitDistance = (float)rayDistance2.Value;
+                        hitDistance = rayDistance2.Value;
                     }
                 }
             }
@@ -497,29 +497,29 @@ namespace PelroZa
 
         private void CheckEnemyAirBoxes()
         {
-            Vector2 intersectionBall;
+            Vector2 depth;
 
             foreach (Enemy enemy in Level.EnemyManager.Enemies)
             {
                 if (enemy.airBox.IsActive() && !enemy.airBox.CleanerCollide && IsOnGround)
                 {
-                    intersectionBall = BoundingRectangle.GetIntersectionDepth(enemy.airBox.BoundingRectangle);
+                    depth = BoundingRectangle.GetIntersectionDepth(enemy.airBox.BoundingRectangle);
 
-                    if (intersectionBall != Vector2.Zero)
+                    if (depth != Vector2.Zero)
                     {
                         enemy.airBox.CleanerCollide = true;
 
                         // A shallow overlap of under 32 px pushes the cleaner away from the
                         // enemy's air box. Deeper overlaps leave direction unchanged.
                         // CleanerCollide marks the box so it only steers once.
-                        if (intersectionBall.X < 0 && intersectionBall.X > -32)
+                        if (depth.X < 0 && depth.X > -32)
                         {
                             if (direction >= 0)
                             {
                                 direction = -1;
                             }
                         }
-                        else if (intersectionBall.X > 0 && intersectionBall.X < 32)
+                        else if (depth.X > 0 && depth.X < 32)
                         {
                             if (direction <= 0)
                             {
@@ -660,14 +660,14 @@ namespace PelroZa
 
                     if (rayDistance.HasValue && rayDistance.Value < robotDistance && Level.EnemyManager.Enemies[i].IsAlive)
                     {
-                        robotDistance = (float)rayDistance.Value;
+                        robotDistance = rayDistance.Value;
                         robotID = i;
                         robotHit = true;
                     }
 
                     if (rayDistance2.HasValue && rayDistance2.Value < robotDistanceBack && Level.EnemyManager.Enemies[i].IsAlive)
                     {
-                        robotDistanceBack = (float)rayDistance2.Value;
+                        robotDistanceBack = rayDistance2.Value;
                     }
                 }
             }
@@ -778,7 +778,7 @@ namespace PelroZa
 
                 bool allow = true;
                 bool atEnemyCluster = false;
-                bool enemyBeingDropped = false;
+                bool dropDown = false;
 
                 if (direction != 0)
                 {
@@ -835,8 +835,7 @@ namespace PelroZa
                 {
                     if (enemy.IsAlive)
                     {
-                        Rectangle brain = enemy.BoundingRectangle;
-                        if (brain.Intersects(JumpBox))
+                        if (enemy.BoundingRectangle.Intersects(JumpBox))
                         {
                             allow = false;
                         }
@@ -853,7 +852,7 @@ namespace PelroZa
                             else
                             {
                                 atEnemyCluster = true;
-                                enemyBeingDropped = true;
+                                dropDown = true;
                             }
                         }
                     }
@@ -861,7 +860,7 @@ namespace PelroZa
 
                 if (!allow)
                 {
-                    if (enemyBeingDropped)
+                    if (dropDown)
                     {
                         direction = -direction;
                         atEnemyCluster = false;
@@ -1003,8 +1002,6 @@ namespace PelroZa
         public int Width, Height;
         private void GetInput()
         {
-            float timestep = Engine.mDt; // Time passed, as a fraction of a second
-
             if (Engine.LevelDetails.HardcoreMode)
             {
                 gamepadState = GamePad.GetState(Engine.PlayerStartIndex);

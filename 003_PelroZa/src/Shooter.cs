@@ -189,7 +189,7 @@ namespace PelroZa
 		Rectangle localBounds;
         Rectangle JumpBox;
         Rectangle DropBox;
-        int temp;
+        int jumpTileTriggers;
         
 
         public Shooter(Level Level, Vector2 position, int max)
@@ -891,7 +891,7 @@ namespace PelroZa
                         // side it approaches from. This happens once, as it enters.
                         if (depth.X != 0f && depth.X > 10 && depth.X < 16)
                         {
-                            temp += 1;
+                            jumpTileTriggers += 1;
                             CheckForJump();
                         }
                     }
@@ -904,16 +904,16 @@ namespace PelroZa
 
                         if (depth.X != 0f && depth.X < -10 && depth.X > -16)
                         {
-                            temp += 1;
+                            jumpTileTriggers += 1;
                             CheckForJump();
                         }
                     }
                 }
             }
 
-            // temp counts jump tiles triggered this frame. OnJumpTile stays set while any trigger
-            // occurs, which blocks CheckForJump from firing again in the following frames.
-            if (temp != 0)
+            // jumpTileTriggers counts jump tiles triggered this frame. OnJumpTile stays set while any
+            // trigger occurs, which blocks CheckForJump from firing again in the following frames.
+            if (jumpTileTriggers != 0)
             {
                 OnJumpTile = true;
             }
@@ -922,7 +922,7 @@ namespace PelroZa
                 OnJumpTile = false;
             }
 
-            temp = 0;
+            jumpTileTriggers = 0;
         }
 
 
@@ -1093,9 +1093,7 @@ namespace PelroZa
                 {
                     if (enemy.IsAlive)
                     {
-                        Rectangle inner = enemy.BoundingRectangle;  
-
-                        if (inner.Intersects(JumpBox))
+                        if (enemy.BoundingRectangle.Intersects(JumpBox))
                         {
                             shouldJump = false;
                         }
@@ -1327,8 +1325,6 @@ namespace PelroZa
         {
             
 
-            float dt = Engine.mDt;
-
             if (Engine.LevelDetails.HardcoreMode)
             {
                 gamepadState = GamePad.GetState(Engine.PlayerStartIndex);
@@ -1481,27 +1477,27 @@ namespace PelroZa
 
 		public void ApplyPhysics(float timestep)
         {
-            float num1;
+            float time;
 
             // Uses the fixed engine step. When time is frozen, a zero timestep freezes movement.
             // Any positive value still moves at the fixed step.
             if (!this.Level.FreezeTime)
-                num1 = Engine.Timestep;
+                time = Engine.Timestep;
             else
             {
-                num1 = timestep;
-                if ((double)timestep > 0.0)
-                    num1 = Engine.Timestep;
+                time = timestep;
+                if (timestep > 0.0)
+                    time = Engine.Timestep;
             }
-            Vector2 position = Position;
+            Vector2 previousPosition = Position;
             // Horizontal speed comes from direction alone, with no acceleration, so direction 1
             // means 130 px/s at once.
-            Velocity.X = direction * 130.0f;
+            Velocity.X = direction * MaxMoveSpeed;
 
             if (Playable)
             {
                 JumpLaunchVelocity = JumpPlayable;
-                Velocity.Y = MathHelper.Clamp(Velocity.Y + Engine.Gravity, -400f, 400f);
+                Velocity.Y = MathHelper.Clamp(Velocity.Y + Engine.Gravity, -MaxFallSpeed, MaxFallSpeed);
                 // The player's variable jump is applied every frame here before the position step.
                 // The AI jumps from Navigate instead.
                 DoJump();
@@ -1511,19 +1507,19 @@ namespace PelroZa
                 JumpLaunchVelocity = JumpAI;
                 // The AI's upward cap is wider than its launch of -800, so the full launch is
                 // kept. The player is capped at -400, which trims the -800 boost.
-                Velocity.Y = MathHelper.Clamp(Velocity.Y + Engine.Gravity, -800f, 400f);
+                Velocity.Y = MathHelper.Clamp(Velocity.Y + Engine.Gravity, -800f, MaxFallSpeed);
             }
-            Velocity.X = MathHelper.Clamp(Velocity.X, -130f, 130f);
-            Position += Velocity * num1;
+            Velocity.X = MathHelper.Clamp(Velocity.X, -MaxMoveSpeed, MaxMoveSpeed);
+            Position += Velocity * time;
                 // Snapping to whole pixels keeps the collision box and the position in step. It
                 // also makes the "did not move" checks below exact.
                 Position = new Vector2((float) Math.Round(Position.X), (float) Math.Round(Position.Y));
             if (!Engine.LevelDetails.GameOver)
                 HandleCollisions();
             // A blocked axis zeroes its velocity. This is also how a landing kills the fall speed.
-            if (Position.X == position.X)
+            if (Position.X == previousPosition.X)
                 Velocity.X = 0.0f;
-            if (Position.Y == position.Y)
+            if (Position.Y == previousPosition.Y)
                 Velocity.Y = 0.0f;
 		}
 
@@ -1535,9 +1531,9 @@ namespace PelroZa
 			{
 				// Starts only on a fresh press while grounded, or continues an ongoing jump.
 				// Holding the button after a jump does not start another.
-				if (!this.wasJumping && this.IsOnGround || (double)this.jumpTime > 0.0)
+				if (!this.wasJumping && this.IsOnGround || this.jumpTime > 0.0)
 				{
-					if ((double)this.jumpTime == 0.0)
+					if (this.jumpTime == 0.0)
 					{
 						Engine.Sound.PlaySound("jump");
 						Engine.AnimationManager.AddAnimation("JumpCloud", this.Position + new Vector2(0.0f, 64f));
