@@ -216,11 +216,11 @@ namespace PelroZa
                     if (depth.Y != 0f && depth.X > 0)
                     {
 
-                        int i = (int)Math.Ceiling((float)bounds.Bottom / Tile.Height) - 1;
+                        int bottomRow = (int)Math.Ceiling((float)bounds.Bottom / Tile.Height) - 1;
                         // Looks at the next tile in the push direction; if it is solid, the box
                         // jumps past the Cleaner to the other side instead of being pressed into
                         // the wall.
-                        TileCollision res = Level.GetCollision(rightTile + (int)Level.Cleaner.direction, i);
+                        TileCollision res = Level.GetCollision(rightTile + (int)Level.Cleaner.direction, bottomRow);
                         if (res == TileCollision.Wall || res == TileCollision.RecycleStation)
                         {
                             Position.X -= Level.Cleaner.Width + Width;
@@ -248,8 +248,8 @@ namespace PelroZa
                 {
                     if (depth.Y != 0f && depth.X < 0)
                     {
-                        int i = (int)Math.Ceiling((float)bounds.Bottom / Tile.Height) - 1;
-                        if (Level.GetCollision(this.leftTile - 1, i) == TileCollision.Wall || Level.GetCollision(this.leftTile - 1, i) == TileCollision.RecycleStation)
+                        int bottomRow = (int)Math.Ceiling((float)bounds.Bottom / Tile.Height) - 1;
+                        if (Level.GetCollision(this.leftTile - 1, bottomRow) == TileCollision.Wall || Level.GetCollision(this.leftTile - 1, bottomRow) == TileCollision.RecycleStation)
                         {
                             Position.X += Level.Cleaner.Width + Width;
                             Velocity.X = 0f;
@@ -317,7 +317,7 @@ namespace PelroZa
             // If the box is now colliding with the level, separate them.
             HandleCollisions();
             TileX = (int)Position.X / Tile.Width;
-            TileY = (int)BoundingRectangle.Center.Y / Tile.Height;
+            TileY = BoundingRectangle.Center.Y / Tile.Height;
 
             // If the collision stopped us from moving, reset the velocity to zero.
             if (Position.X == previousPosition.X)
