@@ -16,7 +16,7 @@ namespace PelroZa
         MenuAnimationManager Foreground;
         MenuAnimationManager ThankYou;
         MenuAnimationManager LiveNeeded;
-        AnimationPlayer AButton = new AnimationPlayer();
+        AnimationPlayer YButton = new AnimationPlayer();
         Animation anim;
 
         // Whether to exit the game when the player backs out
@@ -67,9 +67,9 @@ namespace PelroZa
             Foreground.Update();
 
             // Restart animation and hide it so it doesn't start in the middle
-            AButton.PlayAnimation(anim);
+            YButton.PlayAnimation(anim);
             // The Y animation stays hidden until ShowButton turns it on half a second later.
-            AButton.Animation.visible = false;
+            YButton.Animation.visible = false;
 
             // Fade in the button
             Engine.StartCoroutine(ShowButton(true));
@@ -92,7 +92,7 @@ namespace PelroZa
             Foreground.Reset();
             ThankYou.Reset();
             LiveNeeded.Reset();
-            AButton.Animation.visible = false;
+            YButton.Animation.visible = false;
             
             // Stop the animation
             if (ShowLiveID != null)
@@ -251,7 +251,7 @@ namespace PelroZa
             {
                 this.Foreground.Draw();
 
-                AButton.Draw(Engine.mDt, Engine.mSpriteBatch, new Vector2(272, 290), SpriteEffects.None);
+                YButton.Draw(Engine.mDt, Engine.mSpriteBatch, new Vector2(272, 290), SpriteEffects.None);
 
                 if (ShowLive)
                 {
