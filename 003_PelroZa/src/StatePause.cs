@@ -18,7 +18,7 @@ namespace PelroZa
         MenuAnimationManager Coop;
         MenuAnimationManager Hardcore;
         Sprite Marker;
-        bool Switch;
+        bool ControlsShown;
         bool DrawControls;
         int Selection = 1;
         int Selections = 4;
@@ -44,12 +44,12 @@ namespace PelroZa
             {
                 Engine.Sound.PlaySound("menu_swish");
                 Engine.Sound.PlaySound("Menu_Back");
-                if (Selection == 3 && Switch)
+                if (Selection == 3 && ControlsShown)
                 {
                     Coop.TransitionToLastFromCurrent(0.1f);
                     Solo.TransitionToLastFromCurrent(0.1f);
                     Hardcore.TransitionToLastFromCurrent(0.1f);
-                    Switch = false;
+                    ControlsShown = false;
                     return;
                 }
                 MainPause.TransitionToLastFromCurrent(0.1f);
@@ -73,20 +73,20 @@ namespace PelroZa
                         // starts the close animation, and Update acts on Selection once it ends.
                         if (Selection == 3)
                         {
-                            if (!Switch)
+                            if (!ControlsShown)
                             {
                                 DrawControls = true;
                                 Solo.Reset();
                                 Coop.Reset();
                                 Hardcore.Reset();
-                                Switch = true;
+                                ControlsShown = true;
                             }
                             else
                             {
                                 Coop.TransitionToLastFromCurrent(0.1f);
                                 Solo.TransitionToLastFromCurrent(0.1f);
                                 Hardcore.TransitionToLastFromCurrent(0.1f);
-                                Switch = false;
+                                ControlsShown = false;
                             }
                         }
                         else
@@ -109,7 +109,7 @@ namespace PelroZa
                     case PauseState.MainPause:
                         // Selection wraps between 1 and Selections, and stays on the controls
                         // entry while its view is shown.
-                        if (Switch)
+                        if (ControlsShown)
                             break;
                         if (Selection > 1)
                         {
@@ -130,7 +130,7 @@ namespace PelroZa
                 switch (State)
                 {
                     case PauseState.MainPause:
-                        if (Switch)
+                        if (ControlsShown)
                             break;
                         if (Selection < Selections)
                         {
@@ -199,7 +199,7 @@ namespace PelroZa
             switch (State)
             {
                 case PauseState.MainPause:
-                    if (!Switch)
+                    if (!ControlsShown)
                     {
                         Marker.Draw();
                         MainPause.Draw();
@@ -226,7 +226,7 @@ namespace PelroZa
         public override void Enter()
         {
             ExitToMenu = false;
-            Switch = false;
+            ControlsShown = false;
             DrawControls = false;
             // Music is paused here and resumed in Exit unless the player left for the main menu.
             Engine.Sound.Pause("ingame_bgm");
