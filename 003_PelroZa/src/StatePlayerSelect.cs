@@ -261,7 +261,7 @@ namespace PelroZa
 					HardcoreText.TransitionToLastFromCurrent(0.1f);
 					Engine.LevelDetails.SecondaryChosen = true;
 					Engine.LevelDetails.SecondaryID = (int)gamePadIndex;
-					Marker2.SetIcon((int)Engine.LevelDetails.SecondaryID + 1);
+					Marker2.SetIcon(Engine.LevelDetails.SecondaryID + 1);
 				}
 			}
 		}
