@@ -72,7 +72,7 @@ namespace PelroZa
             if (pressed)
             {
                 // For example, column 1, row 3 gives level 8.
-                Engine.LevelDetails.LevelToLoad = Selection + (5 * Collumn);
+                Engine.LevelDetails.LevelToLoad = Selection + (Selections * Collumn);
 
                 Engine.ChangeState(StateType.PlayerSelect);
                 
