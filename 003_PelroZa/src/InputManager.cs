@@ -11,7 +11,7 @@ namespace PelroZa
     class InputManager
     {
         private static InputManager instance;
-        private static readonly List<InputMapping> keyboardMappings;
+        private static readonly List<InputMapping> inputMappings;
 
         private Dictionary<string, List<Listener>> listeners;
         private KeyboardState oldKeyboardState;
@@ -24,7 +24,7 @@ namespace PelroZa
         static InputManager()
         {
             instance = new InputManager();
-            keyboardMappings = InputSetup.GetInputMapping();
+            inputMappings = InputSetup.GetInputMapping();
 
             // All start as connected, so a pad that is absent at startup raises one disconnect
             // callback on the first CheckInput.
@@ -112,7 +112,7 @@ namespace PelroZa
             }
             
 
-            foreach (InputMapping mapping in keyboardMappings)
+            foreach (InputMapping mapping in inputMappings)
             {
                 if (mapping.HaveGamePadMapping)
                 {
@@ -167,25 +167,25 @@ namespace PelroZa
         public void KeyAction(string[] names, Buttons buttons, bool pressed, PlayerIndex index)
         {
             // Keys value 0 marks a pad event that has no key.
-            KeyAction(names, buttons, (Keys)0, index, pressed);
+            KeyAction(names, buttons, Keys.None, index, pressed);
         }
 
         private void KeyAction(string[] names, Keys key, bool pressed)
         {
             // Keyboard events use index 0, PlayerIndex.One, so keys reach only listeners
             // registered for player one.
-            KeyAction(names, 0, key, 0, pressed);
+            KeyAction(names, Buttons.None, key, PlayerIndex.One, pressed);
         }
 
         private void KeyAction(string[] names, Buttons buttons, Keys key, PlayerIndex gamePadIndex, bool pressed)
         {
             foreach (string name in names)
             {
-                List<Listener> l;
-                if (listeners.TryGetValue(name, out l))
+                List<Listener> nameListeners;
+                if (listeners.TryGetValue(name, out nameListeners))
                 {
                     // A copy is gone through, so a listener may register or unregister meanwhile.
-                    foreach (Listener listener in l.ToArray())
+                    foreach (Listener listener in nameListeners.ToArray())
                     {
                         // A listener receives only events from the player index it registered
                         // with.
@@ -204,29 +204,29 @@ namespace PelroZa
         /// </summary>
         private void AddListener(string inputName, Listener newListener)
         {
-            List<Listener> oldListener;
-            if (listeners.TryGetValue(inputName, out oldListener))
+            List<Listener> nameListeners;
+            if (listeners.TryGetValue(inputName, out nameListeners))
             {
-                oldListener.Add(newListener);
+                nameListeners.Add(newListener);
             }
             else
             {
-                oldListener = new List<Listener>();
-                oldListener.Add(newListener);
-                listeners[inputName] = oldListener;
+                nameListeners = new List<Listener>();
+                nameListeners.Add(newListener);
+                listeners[inputName] = nameListeners;
             }
         }
 
         private void RemoveListener(string inputName, InputDelegate target)
         {
-            List<Listener> oldListener;
-            if (listeners.TryGetValue(inputName, out oldListener))
+            List<Listener> nameListeners;
+            if (listeners.TryGetValue(inputName, out nameListeners))
             {
-                for (int i = 0; i < oldListener.Count; i++)
+                for (int i = 0; i < nameListeners.Count; i++)
                 {
-                    if (oldListener[i].Target == target)
+                    if (nameListeners[i].Target == target)
                     {
-                        oldListener.RemoveAt(i);
+                        nameListeners.RemoveAt(i);
                         break;
                     }
                 }

@@ -46,7 +46,7 @@ namespace PelroZa
             mMappingMode = Mode.Keyboard;
             // Unused side stays zero; check HaveKeyboardMapping and HaveGamePadMapping instead of
             // testing for zero.
-            mButtons = 0;
+            mButtons = Buttons.None;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace PelroZa
             mNames = names;
             mButtons = buttons;
             mMappingMode = Mode.GamePad;
-            mKey = 0;
+            mKey = Keys.None;
         }
 
         /// <summary>
