@@ -23,21 +23,21 @@ namespace PelroZa
         }
 
         /// <summary>
-        /// data is a path without the extension, and ".xml" is added here. Each Animation element
+        /// path is a path without the extension, and ".xml" is added here. Each Animation element
         /// under root becomes one MenuAnimation. A missing root node throws.
         /// </summary>
-        public MenuAnimationManager(string data)
+        public MenuAnimationManager(string path)
         {
             Animations = new List<MenuAnimation>();
 
-            SourceFile = data;
+            SourceFile = path;
 
-            XmlDocument USER_DATA = new XmlDocument();
+            XmlDocument document = new XmlDocument();
             // No external entities or DTDs are resolved while loading.
-            USER_DATA.XmlResolver = null;
-            USER_DATA.Load(SourceFile + ".xml");
+            document.XmlResolver = null;
+            document.Load(SourceFile + ".xml");
 
-            XmlNode rootNode = USER_DATA.SelectSingleNode("root");
+            XmlNode rootNode = document.SelectSingleNode("root");
             foreach (XmlElement ele in rootNode.SelectNodes("Animation"))
             {
                 Animations.Add(new MenuAnimation(ele));
