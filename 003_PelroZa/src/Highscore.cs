@@ -44,7 +44,7 @@ namespace PelroZa
 
 
         SpriteFont spriteFont;
-        SpriteFont consoleFont;
+        SpriteFont textFont;
 
         GamePadState oldGp, curGp;
         KeyboardState oldKb, curKb;
@@ -236,10 +236,10 @@ namespace PelroZa
 
         public void LoadContent()
         {
-            // spriteFont is loaded from "ConsoleFont" and consoleFont from "textFont"; DrawTexts
+            // spriteFont is loaded from "ConsoleFont" and textFont from "textFont"; DrawTexts
             // measures and draws with spriteFont, so that is the font the table uses.
             spriteFont = Engine.mContentManager.Load<SpriteFont>("Fonts/ConsoleFont");
-            consoleFont = Engine.mContentManager.Load<SpriteFont>("Fonts/textFont");
+            textFont = Engine.mContentManager.Load<SpriteFont>("Fonts/textFont");
         }
 
 
@@ -392,7 +392,7 @@ namespace PelroZa
         {
             hiscoreText.Clear();
 
-            Highscores2.Highscore[] x;
+            Highscores2.Highscore[] scores;
             // The chosen play type filters on the note; -1 shows every play type.
             string note = gametypeFilter == -1 ? null : gametypes[gametypeFilter];
 
@@ -400,18 +400,18 @@ namespace PelroZa
             // only and stops at 100.
             if (LocalOnly)
             {
-                x = Highscores2.Storage.Instance.QueryHighscores(null, ModeFilter, note, null, 1000);
+                scores = Highscores2.Storage.Instance.QueryHighscores(null, ModeFilter, note, null, 1000);
             }
             else
             {
-                x = Highscores2.Storage.Instance.QueryUniqueHighscores(null, ModeFilter, note, null, 100);
+                scores = Highscores2.Storage.Instance.QueryUniqueHighscores(null, ModeFilter, note, null, 100);
             }
 
             // The run CheckIfHighscore found is marked where this list shows it, or not at all.
             MarkedScore = -4;
-            for (int i = 0; i < x.Length; i++)
+            for (int i = 0; i < scores.Length; i++)
             {
-                Highscores2.Highscore hiScore = x[i];
+                Highscores2.Highscore hiScore = scores[i];
                 if (MarkedScore < 0 && hiScore.Date == Engine.LevelDetails.Time && hiScore.Gamertag == Engine.LevelDetails.Name && hiScore.Score == Engine.LevelDetails.Score)
                     MarkedScore = i * 4;
                 // Each score adds four texts in the order rank, name, note and score, so row i
@@ -587,24 +587,24 @@ namespace PelroZa
         /// </summary>
         public bool CheckIfHighscore()
         {
-            Highscores2.Highscore[] x;
+            Highscores2.Highscore[] scores;
 
             if (Engine.LevelDetails.SurvivalMode)
             {
                 // This looks only at the top 20 entries of the mode, so a run ranked lower is
                 // never marked.
-                x = Highscores2.Storage.Instance.QueryHighscores(null, "Survival", null, null, 20);
+                scores = Highscores2.Storage.Instance.QueryHighscores(null, "Survival", null, null, 20);
             }
             else
             {
-                x = Highscores2.Storage.Instance.QueryHighscores(null, "Story", null, null, 20);
+                scores = Highscores2.Storage.Instance.QueryHighscores(null, "Story", null, null, 20);
             }
 
-            for (int i = 0; i < x.Length; i++)
+            for (int i = 0; i < scores.Length; i++)
             {
                 // A run is identified by its date, name and score together. Two entries with the
                 // same values would match the first one listed.
-                if (x[i].Date == Engine.LevelDetails.Time && x[i].Gamertag == Engine.LevelDetails.Name && x[i].Score == Engine.LevelDetails.Score)
+                if (scores[i].Date == Engine.LevelDetails.Time && scores[i].Gamertag == Engine.LevelDetails.Name && scores[i].Score == Engine.LevelDetails.Score)
                 {
                     // Converts the row number to a text index, 4 texts per row; for example, row 2
                     // gives MarkedScore = 8.
