@@ -32,12 +32,12 @@ namespace PelroZa
         /// </summary>
         public void Play(string Name, bool loop)
         {
-            Cue Sound;
+            Cue cue;
             // GetCue returns a new cue per call, so playing one name twice gives two independent
             // entries.
-            Sound = SoundBank.GetCue(Name);
-            Sound.Play();
-            SoundCue.Add(Sound);
+            cue = SoundBank.GetCue(Name);
+            cue.Play();
+            SoundCue.Add(cue);
         }
 
         public void PlaySound(string Name)
@@ -51,11 +51,11 @@ namespace PelroZa
         public void Pause(string name)
         {
             /// Pause any sound that matches the given name.
-            foreach (Cue i in SoundCue)
+            foreach (Cue cue in SoundCue)
             {
-                if (i.Name == name)
+                if (cue.Name == name)
                 {
-                    i.Pause();
+                    cue.Pause();
                     // Only the first matching cue is paused, unlike Stop which stops every match.
                     break;
                 }
@@ -65,11 +65,11 @@ namespace PelroZa
         public void Resume(string name)
         {
             /// Resume any sound that matches the given name.
-            foreach (Cue i in SoundCue)
+            foreach (Cue cue in SoundCue)
             {
-                if (i.Name == name)
+                if (cue.Name == name)
                 {
-                    i.Resume();
+                    cue.Resume();
                     // Only the first matching cue is resumed.
                     break;
                 }
@@ -78,44 +78,44 @@ namespace PelroZa
 
         public void Stop(string Name)
         {
-            foreach (Cue i in SoundCue)
+            foreach (Cue cue in SoundCue)
             {
-                if (i.Name == Name)
+                if (cue.Name == Name)
                 {
-                    i.Stop(AudioStopOptions.Immediate);
+                    cue.Stop(AudioStopOptions.Immediate);
                 }
             }
         }
 
         public void killSoundEffects()
         {
-            foreach (Cue i in SoundCue)
+            foreach (Cue cue in SoundCue)
             {
                 // Music is told apart purely by "bgm" in the cue name, so sound effect names must
                 // not contain it.
-                if (!i.Name.Contains("bgm")) // If it is not music then.
+                if (!cue.Name.Contains("bgm")) // If it is not music then.
                 {
-                    i.Stop(AudioStopOptions.Immediate); // Stop the sound, aka ALL SOUND EFFECTS
+                    cue.Stop(AudioStopOptions.Immediate); // Stop the sound, aka ALL SOUND EFFECTS
                 }
             }
         }
 
         public void killMusic()
         {
-            foreach (Cue i in SoundCue)
+            foreach (Cue cue in SoundCue)
             {
-                if (i.Name.Contains("bgm"))
+                if (cue.Name.Contains("bgm"))
                 {
-                    i.Stop(AudioStopOptions.Immediate);
+                    cue.Stop(AudioStopOptions.Immediate);
                 }
             }
         }
 
         public void killAll()
         {
-            foreach (Cue i in SoundCue)
+            foreach (Cue cue in SoundCue)
             {
-                i.Stop(AudioStopOptions.Immediate);
+                cue.Stop(AudioStopOptions.Immediate);
             }
         }
 
