@@ -374,9 +374,8 @@ namespace PelroZa
                     InterpolationString = PrevInterpolation;
                 }
                 Vector2 TweenPosition = new Vector2(X, Y);
-                Interpolation IPL = ParseMode(InterpolationString);
-                Transition Trans = new Transition(Time, TweenPosition, Alpha, IPL);
-                Transitions.Add(Trans);
+                Interpolation TweenInterpolation = ParseMode(InterpolationString);
+                Transitions.Add(new Transition(Time, TweenPosition, Alpha, TweenInterpolation));
                 PrevAlpha = Alpha;
                 PrevInterpolation = InterpolationString;
                 PrevX = X;
