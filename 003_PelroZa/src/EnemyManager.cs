@@ -73,7 +73,7 @@ namespace PelroZa
                 // Order lists hold offsets local to their group, not indices into Enemies, so each
                 // one starts as 0 to 29 or 0 to 14.
                 EasyKangarooOrder.Add(i);
-                var en = new EnemyKangaroo(Level, Vector2.Zero, 0, 80, "Easy");
+                var en = new EnemyKangaroo(Level, Vector2.Zero, 0, (int)EnemyLife.EasyKangaroo, "Easy");
                 en.LoadContent();
                 Enemies.Add(en);
             }
@@ -82,7 +82,7 @@ namespace PelroZa
             for (int i = 0; i < MaxMediumKangaroo; i++)
             {
                 MediumKangarooOrder.Add(i);
-                var en = new EnemyKangaroo(Level, Vector2.Zero, 0, 120, "Medium");
+                var en = new EnemyKangaroo(Level, Vector2.Zero, 0, (int)EnemyLife.MediumKangaroo, "Medium");
                 en.LoadContent();
                 Enemies.Add(en);
             }
@@ -91,7 +91,7 @@ namespace PelroZa
             for (int i = 0; i < MaxHardKangaroo; i++)
             {
                 HardKangarooOrder.Add(i);
-                var en = new EnemyKangaroo(Level, Vector2.Zero, 0, 160, "Hard");
+                var en = new EnemyKangaroo(Level, Vector2.Zero, 0, (int)EnemyLife.HardKangaroo, "Hard");
                 en.LoadContent();
                 Enemies.Add(en);
             }
@@ -100,7 +100,7 @@ namespace PelroZa
             for (int i = 0; i < MaxHeadEasy; i++)
             {
                 HeadOrderEasy.Add(i);
-                var en = new EnemyHead(Level, Vector2.Zero, 0, 10, "Easy");
+                var en = new EnemyHead(Level, Vector2.Zero, 0, (int)EnemyLife.Head, "Easy");
                 en.LoadContent();
                 Enemies.Add(en);
             }
@@ -109,7 +109,7 @@ namespace PelroZa
             for (int i = 0; i < MaxFeetEasy; i++)
             {
                 FeetOrderEasy.Add(i);
-                var en = new EnemyFeet(Level, Vector2.Zero, 0, 10, "Easy");
+                var en = new EnemyFeet(Level, Vector2.Zero, 0, (int)EnemyLife.Feet, "Easy");
                 en.LoadContent();
                 Enemies.Add(en);
             }
@@ -118,7 +118,7 @@ namespace PelroZa
             for (int i = 0; i < MaxHeadMedium; i++)
             {
                 HeadOrderMedium.Add(i);
-                var en = new EnemyHead(Level, Vector2.Zero, 0, 10, "Medium");
+                var en = new EnemyHead(Level, Vector2.Zero, 0, (int)EnemyLife.Head, "Medium");
                 en.LoadContent();
                 Enemies.Add(en);
             }
@@ -127,7 +127,7 @@ namespace PelroZa
             for (int i = 0; i < MaxFeetMedium; i++)
             {
                 FeetOrderMedium.Add(i);
-                var en = new EnemyFeet(Level, Vector2.Zero, 0, 10, "Medium");
+                var en = new EnemyFeet(Level, Vector2.Zero, 0, (int)EnemyLife.Feet, "Medium");
                 en.LoadContent();
                 Enemies.Add(en);
             }
@@ -136,7 +136,7 @@ namespace PelroZa
             for (int i = 0; i < MaxHeadHard; i++)
             {
                 HeadOrderHard.Add(i);
-                var en = new EnemyHead(Level, Vector2.Zero, 0, 10, "Hard");
+                var en = new EnemyHead(Level, Vector2.Zero, 0, (int)EnemyLife.Head, "Hard");
                 en.LoadContent();
                 Enemies.Add(en);
             }
@@ -145,7 +145,7 @@ namespace PelroZa
             for (int i = 0; i < MaxFeetHard; i++)
             {
                 FeetOrderHard.Add(i);
-                var en = new EnemyFeet(Level, Vector2.Zero, 0, 10, "Hard");
+                var en = new EnemyFeet(Level, Vector2.Zero, 0, (int)EnemyLife.Feet, "Hard");
                 en.LoadContent();
                 Enemies.Add(en);
             }
