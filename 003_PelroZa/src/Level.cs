@@ -48,7 +48,7 @@ namespace PelroZa
         
         private MenuAnimationManager IntroAnimation;
         public int waveCounter = 0;
-        public int id = 0;
+        public int relayId = 0;
         public bool initialized = false;
         private bool DeploymentDone = false;
 
@@ -171,8 +171,7 @@ namespace PelroZa
 
             if (!Engine.LevelDetails.SurvivalMode)
             {
-                string LevelName = ("Levels/Level" + level);
-                mCurrentFloor = Engine.mContentManager.Load<Map2D>(LevelName);
+                mCurrentFloor = Engine.mContentManager.Load<Map2D>("Levels/Level" + level);
 
                 mCollisionLayer = mCurrentFloor.GetLayerAt(0) as Layer2D;
                 mItemLayer = mCurrentFloor.GetLayerAt(1) as Layer2D;
@@ -185,8 +184,7 @@ namespace PelroZa
             }
             else
             {
-                string LevelName = ("Levels/Survival/Level_Survival");
-                mCurrentFloor = Engine.mContentManager.Load<Map2D>(LevelName);
+                mCurrentFloor = Engine.mContentManager.Load<Map2D>("Levels/Survival/Level_Survival");
 
                 mCollisionLayer = mCurrentFloor.GetLayerAt(0) as Layer2D;
                 mItemLayer = mCurrentFloor.GetLayerAt(1) as Layer2D;
@@ -259,8 +257,7 @@ namespace PelroZa
                     wave.startTime = float.Parse(node.GetAttribute("startTime"), FileParsing.Culture);
                     wave.spawnPoint = int.Parse(node.GetAttribute("spawnPoint"), FileParsing.Culture);
                     wave.timeout = float.Parse(node.GetAttribute("timeout"), FileParsing.Culture);
-                    string str = node.GetAttribute("enemies");
-                    wave.enemies = StringToInts(str);
+                    wave.enemies = StringToInts(node.GetAttribute("enemies"));
                     WaveList.Add(wave);
                     counter++;
                 }
@@ -295,8 +292,7 @@ namespace PelroZa
                         EnemyWave wave = new EnemyWave();
                         wave.timeout = float.Parse(node.GetAttribute("timeout"), FileParsing.Culture);
                         wave.spawnPoint = int.Parse(node.GetAttribute("spawnPoint"), FileParsing.Culture);
-                        string str = node.GetAttribute("enemies");
-                        wave.enemies = StringToInts(str);
+                        wave.enemies = StringToInts(node.GetAttribute("enemies"));
                         lvl.Waves.Add(wave);
                     }
                     SurvivalLevels.Add(lvl);
@@ -352,7 +348,7 @@ namespace PelroZa
 
             if(Engine.LevelDetails.LevelToLoad == 10)
             {
-                EnemyBoss boss = new EnemyBoss(this, Vector2.Zero, 1, 4000, "Boss");
+                EnemyBoss boss = new EnemyBoss(this, Vector2.Zero, 1, (int)EnemyLife.Boss, "Boss");
                 boss.LoadContent();
                 boss.Reset(new Vector2(515, 115));
                 this.EnemyManager.Enemies.Add(boss);
@@ -373,14 +369,14 @@ namespace PelroZa
         /// Parses a comma-separated list such as "1,2,2" into [1, 2, 2]. An empty string or one
         /// with a trailing comma throws a FormatException.
         /// </summary>
-        public static List<int> StringToInts(string myString)
+        public static List<int> StringToInts(string text)
         {
-            string[] lines = myString.Split(',');
+            string[] parts = text.Split(',');
 
             List<int> returnList = new List<int>();
-            for (int i = 0; i < lines.Length; i++)
+            for (int i = 0; i < parts.Length; i++)
             {
-                returnList.Add(int.Parse(lines[i]));
+                returnList.Add(int.Parse(parts[i]));
             }
             return returnList;
         }
@@ -503,19 +499,19 @@ namespace PelroZa
             {
                 for (int y = 0; y < MapHeight; ++y)
                 {
-                    Module_Basic_Entities.Tile t = mCollisionLayer.Tiles[x][y];
+                    Module_Basic_Entities.Tile collisionTile = mCollisionLayer.Tiles[x][y];
 
-                    int level1 = t.Id;
-                    Module_Basic_Entities.Tile m = mItemLayer.tiles[x][y];
-                    int level2 = m.Id;
-                    int level3 = mConnectionLayer.tiles[x][y].Id;
+                    int collisionId = collisionTile.Id;
+                    Module_Basic_Entities.Tile itemTile = mItemLayer.tiles[x][y];
+                    int itemId = itemTile.Id;
+                    int connectionId = mConnectionLayer.tiles[x][y].Id;
 
                     // A cell with a collision id that is 0 or not 12, and no item, is never
                     // assigned, and reads of tiles[x, y] will then fail; maps must cover every
                     // cell.
-                    if (level1 != 0)
+                    if (collisionId != 0)
                     {
-                        switch (level1)
+                        switch (collisionId)
                         {
                             case 0:
                                 tiles[x, y] = new Tile(TileCollision.Passable);
@@ -526,7 +522,7 @@ namespace PelroZa
                         }
                     }
 
-                    switch (level2)
+                    switch (itemId)
                     {
                         case 1:
                             tiles[x, y] = LoadShooterTile(x, y);
@@ -558,7 +554,7 @@ namespace PelroZa
                             break;
                     }
                         
-                    switch(level3)
+                    switch(connectionId)
                     {
                         case 10:
                             relayList.Add(new Relay(x, y, 1));
@@ -1052,7 +1048,7 @@ namespace PelroZa
         /// <summary>
         /// Finds the relay ID at the given tile, then returns a drop point on an output relay
         /// (IsInput false) with that ID. If there are several, the last one wins; if none match,
-        /// Vector2.Zero is returned. The ID from the last lookup stays in the id field.
+        /// Vector2.Zero is returned. The ID from the last lookup stays in the relayId field.
         /// </summary>
         public Vector2 GetDropPosition(int x, int y)
         {
@@ -1062,13 +1058,13 @@ namespace PelroZa
             {
                 if (r.TileX == x && r.TileY == y)
                 {
-                    id = r.ID;
+                    relayId = r.ID;
                 }
             }
 
             foreach (Relay r in relayList)
             {
-                if (r.ID == id)
+                if (r.ID == relayId)
                 {
                     if (r.IsInput == false)
                     {
@@ -1248,8 +1244,8 @@ namespace PelroZa
             string snd = "explo";
             while (true)
             {
-                int i = random.Next(3) + 1;
-                Engine.Sound.PlaySound(snd + i);
+                int soundNumber = random.Next(3) + 1;
+                Engine.Sound.PlaySound(snd + soundNumber);
                 Engine.AnimationManager.AddAnimation("KillExplosion", new Vector2(Engine.mRandom.Next(0, 1100), Engine.mRandom.Next(0, 600)));
                 Span += shake;
                 yield return new WaitForUpdate(0.4f);
@@ -1322,8 +1318,8 @@ namespace PelroZa
                 AddShockwave(killed.Position + new Vector2(-96,-96) - killed.Origin);
                 string snd = "explo";
     
-                int i = random.Next(3) + 1;                
-                snd += (i);
+                int soundNumber = random.Next(3) + 1;                
+                snd += (soundNumber);
       
                 Engine.Sound.PlaySound(snd);
                 Engine.AnimationManager.AddAnimation("KillExplosion", killed.Position - new Vector2(96, 150));
@@ -1365,7 +1361,7 @@ namespace PelroZa
                 Engine.AnimationManager.AddAnimation("Score_100", killed.Position + new Vector2(32, 16) - killed.Origin);
                 CloudEmitter.AddEmitter(killed.Position + new Vector2(16, 16) - killed.Origin);
     
-                for (int i1 = 0; i1 < numDebrisSpawned; i1++)
+                for (int i = 0; i < numDebrisSpawned; i++)
                 {
                     // Three trash pieces fly from each kill and are written into the same ring of
                     // trash slots as boss hit debris. The oldest pieces are written over when the
@@ -1426,7 +1422,7 @@ namespace PelroZa
             debrisList[shellCounter].Reset(new Vector2(shooter.Position.X + shooter.Width * 0.5f, shooter.Position.Y + 64),
                                             new Vector2(shootDirReversed * Engine.mRandom.Next(100, 300),
                                                         Engine.mRandom.Next(180, 500)),
-                                            bulletAnimation[(int)MathHelper.Clamp(Player.shotsFired, 0, 99)]);
+                                            bulletAnimation[MathHelper.Clamp(Player.shotsFired, 0, 99)]);
 
             shellCounter++;
             if (shellCounter >= maxShells)
@@ -1536,23 +1532,23 @@ namespace PelroZa
 
                     Vector2 randOffset = Vector2.Zero;
                     Sparkle sparkle;
-                    int iter;
+                    int velocityX;
                     if (EnemyManager.Enemies[enemyIndexHit] is EnemyBoss)
                     {
-                        iter = Engine.mRandom.Next(-1000, 1000);
+                        velocityX = Engine.mRandom.Next(-1000, 1000);
                         randOffset.X = 0;
                         randOffset.Y = Engine.mRandom.Next(-16, 16);
 
-                        sparkle = new Sparkle(this, new Vector2(hitPos.X, hitPos.Y) + randOffset, iter, Engine.mRandom.Next(-200, 700));
+                        sparkle = new Sparkle(this, new Vector2(hitPos.X, hitPos.Y) + randOffset, velocityX, Engine.mRandom.Next(-200, 700));
 
                         if (Engine.mRandom.Next(0, 5) >= 3)
                         {
-                            iter = -(int)Player.shootDirection * Engine.mRandom.Next(0, 500);
+                            velocityX = -(int)Player.shootDirection * Engine.mRandom.Next(0, 500);
                             // Trash debris sits after the shell slots, so the index is maxShells +
                             // trashCounter; trashCounter wraps at maxTrash, which keeps the index
                             // inside the maxShells + maxTrash entries.
                             debrisList[maxShells + trashCounter].Reset(new Vector2(hitPos.X, hitPos.Y),
-                                new Vector2(iter, Engine.mRandom.Next(-200, 700)),
+                                new Vector2(velocityX, Engine.mRandom.Next(-200, 700)),
                                 debrisAnimation[trashCounter]);
 
                             trashCounter++;
@@ -1635,7 +1631,7 @@ namespace PelroZa
                             Engine.AnimationManager.AddAnimation("ShootExplosion", hitPos);
 
                             Vector2 randOffset = Vector2.Zero;
-                            int iter = -(int)Player.shootDirection * Engine.mRandom.Next(0, 1000);
+                            int velocityX = -(int)Player.shootDirection * Engine.mRandom.Next(0, 1000);
                             Sparkle sparkle;
 
                             if (EnemyManager.Enemies[i] is EnemyBoss)
@@ -1645,15 +1641,15 @@ namespace PelroZa
                                     randOffset.X = 16;
                                 randOffset.Y = Engine.mRandom.Next(-16, 16);
 
-                                sparkle = new Sparkle(this, new Vector2(hitPos.X, hitPos.Y) + randOffset, iter, Engine.mRandom.Next(-200, 700));
+                                sparkle = new Sparkle(this, new Vector2(hitPos.X, hitPos.Y) + randOffset, velocityX, Engine.mRandom.Next(-200, 700));
 
                                 if (Engine.mRandom.Next(0, 5) >= 3)
                                 {
                                     for (int j = 0; j < 3; j++)
                                     {
-                                        iter = -(int)Player.shootDirection * Engine.mRandom.Next(0, 500);
+                                        velocityX = -(int)Player.shootDirection * Engine.mRandom.Next(0, 500);
                                         debrisList[maxShells + trashCounter].Reset(new Vector2(hitPos.X, hitPos.Y),
-                                            new Vector2(iter, Engine.mRandom.Next(-200, 700)),
+                                            new Vector2(velocityX, Engine.mRandom.Next(-200, 700)),
                                             debrisAnimation[trashCounter]);
 
                                         trashCounter++;
