@@ -86,7 +86,7 @@ namespace PelroZa
             { 
                 // Winning level 10 goes to the outro. Every other finish, including a game over on
                 // level 10, goes to the result screen.
-                if (Engine.LevelDetails.LevelToLoad == 10 && !Engine.LevelDetails.GameOver)
+                if (Engine.LevelDetails.LevelToLoad == Engine.LevelDetails.MaxLevel && !Engine.LevelDetails.GameOver)
                 {
                     
                     // This clears the camera shake translation so it does not carry into the win
