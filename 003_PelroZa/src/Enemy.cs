@@ -196,7 +196,7 @@ namespace PelroZa
                 previousPosition = Position;
 
                 //Target = Shooter
-                if ((int)this.Target == (int)PelroZa.Target.Shooter)
+                if (this.Target == PelroZa.Target.Shooter)
                 {
                     // Only Y follows the target every frame; X is refreshed only when MarkTarget
                     // runs.
@@ -262,23 +262,23 @@ namespace PelroZa
         public virtual void RegisterHit(BulletType type,float dir) {
             if (type == BulletType.Normal)
             {
-                Life -= 10;
+                Life -= (int)BulletType.Normal;
                 // Sign keeps the knockback at a fixed size however large dir is: 2 pixels for
                 // Normal hits and 16 for SuperFire.
-                Position.X += (int)Math.Sign(dir) * 2;
+                Position.X += Math.Sign(dir) * 2;
             }
             else if (type == BulletType.SuperFire)
             {
-                Life -= 40;
-                Position.X += (int)Math.Sign(dir) * 16;
+                Life -= (int)BulletType.SuperFire;
+                Position.X += Math.Sign(dir) * 16;
             }
             else if (type == BulletType.Bomb)
             {
-                Life -= 160;
+                Life -= (int)BulletType.Bomb;
             }
             else if (type == BulletType.Stomp)
             {
-                Life -= 50;
+                Life -= (int)BulletType.Stomp;
             }
             else if (type == BulletType.Nuke)
             {

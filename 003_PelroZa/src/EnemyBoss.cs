@@ -118,11 +118,11 @@ namespace PelroZa
             // A normal shot deals 10 damage, SuperFire deals 40 and a bomb deals 160. Other bullet
             // types deal none.
             if (type == BulletType.Normal)
-                Life -= 10;
+                Life -= (int)BulletType.Normal;
             else if (type == BulletType.SuperFire)
-                Life -= 40;
+                Life -= (int)BulletType.SuperFire;
             else if (type == BulletType.Bomb)
-                Life -= 160;
+                Life -= (int)BulletType.Bomb;
 
             // The state is checked before the death test, so the final hit can still step the boss
             // into its last state.
@@ -141,11 +141,11 @@ namespace PelroZa
             // The states advance one at a time per hit, because of the else chain and the state
             // checks. A single hit that crosses two thresholds moves only one stage. Later hits
             // catch up.
-            if (Life <= 2666 && BossState == BossStates.Healthy)
+            if (Life <= (int)BossStates.Medium && BossState == BossStates.Healthy)
             {
                 ChangeBossState(BossStates.Medium);
             }
-            else if (Life <= 1333 && BossState == BossStates.Medium)
+            else if (Life <= (int)BossStates.Dying && BossState == BossStates.Medium)
             {
                 ChangeBossState(BossStates.Dying);
             }
