@@ -103,14 +103,14 @@ namespace PelroZa
 
         protected override void Navigate(float timestep)
         {
-            Rectangle tileBounds = BoundingRectangle;
+            Rectangle bounds = BoundingRectangle;
 
             // These are the tile indices covered by the bounds. Ceil minus 1 keeps a right or
             // bottom edge that lies exactly on a tile line out of the next tile.
-            leftTile = (int)Math.Floor((float)tileBounds.Left / Tile.Width);
-            rightTile = (int)Math.Ceiling(((float)tileBounds.Right / Tile.Width)) - 1;
-            topTile = (int)Math.Floor((float)tileBounds.Top / Tile.Height);
-            bottomTile = (int)Math.Ceiling(((float)tileBounds.Bottom / Tile.Height)) - 1;
+            leftTile = (int)Math.Floor((float)bounds.Left / Tile.Width);
+            rightTile = (int)Math.Ceiling(((float)bounds.Right / Tile.Width)) - 1;
+            topTile = (int)Math.Floor((float)bounds.Top / Tile.Height);
+            bottomTile = (int)Math.Ceiling(((float)bounds.Bottom / Tile.Height)) - 1;
             //fix for not entering into the target that is on the ground
             if (previousVelocity.Y > Velocity.Y  && IsOnGround)
             { MarkTarget(); return; }

@@ -21,18 +21,18 @@ namespace PelroZa
 
         public override void LoadContent()
         {
-            string Prefix = "";
+            string spriteName = "";
             if (Type == "Easy")
             {
-                Prefix = "blue_upper_half";
+                spriteName = "blue_upper_half";
             }
             else if (Type == "Medium")
             {
-                Prefix = "gold_upper_half";
+                spriteName = "gold_upper_half";
             }
             else if (Type == "Hard")
             {
-                Prefix = "upper_half";
+                spriteName = "upper_half";
             }
             else
             {
@@ -40,7 +40,7 @@ namespace PelroZa
                 // time.
                 throw new Exception("Enemy " + Type + " is not defined");
             }
-            runAnimation = new Animation("Sprites/Kangaroo/" + Prefix,10);
+            runAnimation = new Animation("Sprites/Kangaroo/" + spriteName,10);
             runAnimation.mLoop = true;
             sprite.PlayAnimation(runAnimation);
 
