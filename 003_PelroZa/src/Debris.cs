@@ -364,11 +364,11 @@ namespace PelroZa
                 {
                     if (depth.Y != 0 && depth.X > 0)
                     {
-                        int rightExtraTile = (int)Math.Ceiling(((float)myBounds.Bottom / Tile.Height)) - 1;
+                        int bottomRow = (int)Math.Ceiling(((float)myBounds.Bottom / Tile.Height)) - 1;
                         // The push only happens if the next tile in the push direction is not a
                         // wall; if it is, the piece is moved back and stopped so it doesn't get
                         // pushed into the wall.
-                        TileCollision newTile = Level.GetCollision(rightTile + (int)Level.Cleaner.direction, rightExtraTile);
+                        TileCollision newTile = Level.GetCollision(rightTile + (int)Level.Cleaner.direction, bottomRow);
                         if (newTile != TileCollision.Wall)
                         {
                             Position = new Vector2(Position.X + depth.X, Position.Y);
@@ -395,8 +395,8 @@ namespace PelroZa
                 {
                     if (depth.Y != 0 && depth.X < 0)
                     {
-                        int leftExtraTile = (int)Math.Ceiling(((float)myBounds.Bottom / Tile.Height)) - 1;
-                        TileCollision newTile = Level.GetCollision(leftTile - 1, leftExtraTile);
+                        int bottomRow = (int)Math.Ceiling(((float)myBounds.Bottom / Tile.Height)) - 1;
+                        TileCollision newTile = Level.GetCollision(leftTile - 1, bottomRow);
                         if (newTile != TileCollision.Wall)
                         {
                             Position = new Vector2(Position.X + depth.X, Position.Y);

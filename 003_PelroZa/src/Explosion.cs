@@ -20,8 +20,8 @@ namespace PelroZa
             // Picks one of explo1 to explo3. A new Random seeded from the clock means explosions
             // made at the same moment get the same sound.
             Random rnd = new Random();
-            int num =  rnd.Next(3) + 1;
-            Sound += num.ToString();
+            int soundNumber =  rnd.Next(3) + 1;
+            Sound += soundNumber.ToString();
 
             // Moves the position back by 32 on each axis so the animation is centred on pos.
             Position = pos + Offset;

@@ -55,9 +55,9 @@ namespace PelroZa
         {
             if (visible)
             {
-                String State = Engine.GetCurrentState().ToString();
+                String stateName = Engine.GetCurrentState().ToString();
 
-                if (State == "PelroZa.StateIngame")
+                if (stateName == "PelroZa.StateIngame")
                 {
                     mDrawTarget.X = (int)mPosition.X + (int)offset.X + (int)Level.Offset.X;
                     mDrawTarget.Y = (int)mPosition.Y + (int)offset.Y + (int)Level.Offset.Y;

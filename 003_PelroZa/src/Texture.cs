@@ -37,8 +37,8 @@ namespace PelroZa
             {
                 // Names are case-sensitive keys, so two spellings of one asset are loaded and
                 // cached twice.
-                Texture2D mTexture = Engine.mContentManager.Load<Texture2D>(textureName);
-                mTextureMap.Add(textureName, mTexture);
+                Texture2D texture = Engine.mContentManager.Load<Texture2D>(textureName);
+                mTextureMap.Add(textureName, texture);
             }
             return mTextureMap[textureName];
         }
