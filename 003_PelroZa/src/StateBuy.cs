@@ -279,8 +279,7 @@ namespace PelroZa
             while (Foreground.IsDone == false)
             {
                 Foreground.Update();
-                // Manual updating is needed because Update does not advance Foreground while...
-                // no: Update also advances it, so here it moves twice per frame.
+                // Update also advances Foreground, so here it moves twice per frame.
                 yield return null;
             }
 
