@@ -499,11 +499,8 @@ namespace PelroZa
             {
                 for (int y = 0; y < MapHeight; ++y)
                 {
-                    Module_Basic_Entities.Tile collisionTile = mCollisionLayer.Tiles[x][y];
-
-                    int collisionId = collisionTile.Id;
-                    Module_Basic_Entities.Tile itemTile = mItemLayer.tiles[x][y];
-                    int itemId = itemTile.Id;
+                    int collisionId = mCollisionLayer.Tiles[x][y].Id;
+                    int itemId = mItemLayer.tiles[x][y].Id;
                     int connectionId = mConnectionLayer.tiles[x][y].Id;
 
                     // A cell with a collision id that is 0 or not 12, and no item, is never
